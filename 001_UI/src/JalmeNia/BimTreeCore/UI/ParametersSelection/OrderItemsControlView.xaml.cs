@@ -1,0 +1,18 @@
+using Ac.Mui.Res;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace JalmeNia.BimTreeCore.UI.ParametersSelection
+{
+    /// <summary>
+    /// Interaction logic for OrderItemsControlView.xaml
+    /// </summary>
+    public partial class OrderItemsControlView : UserControl
+    {
+        public OrderItemsControlView()
+        {
+            // Loads the XAML layout; its named elements exist only after this call.
+            InitializeComponent();
+        }
+    }
+}
