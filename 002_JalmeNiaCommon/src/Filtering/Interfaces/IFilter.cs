@@ -1,0 +1,7 @@
+namespace JalmeNia.Common.Filtering.Interfaces
+{
+    public interface IFilter<TElement>
+    {
+        bool IsPassing(TElement element);
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalmeNia.Common.Filtering.Model
+{
+    public enum FilterBooleanOperation
+    {
+        And,
+        Or
+    }
+}

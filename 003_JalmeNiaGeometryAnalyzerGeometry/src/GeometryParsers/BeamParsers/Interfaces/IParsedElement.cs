@@ -1,0 +1,5 @@
+namespace JalmeNia.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
+
+public interface IParsedElement
+{
+}

@@ -1,0 +1,5 @@
+namespace JalmeNia.GeometryAnalyzer.Models;
+
+public class FaceInfo
+{
+}

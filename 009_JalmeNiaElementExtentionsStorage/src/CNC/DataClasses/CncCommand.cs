@@ -1,0 +1,6 @@
+namespace JalmeNia.ElementExtentions.StorageClasses.CNC.DataClasses;
+
+public enum CncCommand
+{
+    None
+}

@@ -1,0 +1,7 @@
+namespace Ac.Excel
+{
+    public interface IArgument<T>
+    {
+        T Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalmeNia.Repository.Data.Factory.Interfaces
+{
+    public interface IFactory<TResult, TArg>
+    {
+        TResult Construct(TArg arg);
+    }
+}
