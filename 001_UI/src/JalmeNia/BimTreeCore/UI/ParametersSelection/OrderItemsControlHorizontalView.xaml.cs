@@ -1,4 +1,3 @@
-using Ac.Mui.Res;
 using System.Windows.Controls;
 
 namespace JalmeNia.BimTreeCore.UI.ParametersSelection

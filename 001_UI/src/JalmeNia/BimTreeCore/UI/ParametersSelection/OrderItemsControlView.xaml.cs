@@ -1,4 +1,3 @@
-using Ac.Mui.Res;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,0 +1,8 @@
+namespace JalmeNia.Wpf.Styles
+{
+    public enum ThemeType
+    {
+        Light,
+        Dark
+    }
+}

@@ -1,0 +1,9 @@
+namespace JalmeNia.Wpf.Styles
+{
+    /// <summary>
+    /// Created by JalmeNia.Wpf.Preload.Preloader so that this library is loaded before XAML needs it.
+    /// </summary>
+    public class WpfStylesPreload
+    {
+    }
+}

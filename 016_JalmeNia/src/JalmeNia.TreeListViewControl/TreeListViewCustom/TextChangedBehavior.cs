@@ -1,0 +1,9 @@
+namespace JalmeNia.TreeListViewControl.TreeListViewCustom
+{
+    /// <summary>
+    /// Only created by JalmeNia.Wpf.Preload.Preloader, so that this library is loaded before XAML needs it.
+    /// </summary>
+    public class TextChangedBehavior
+    {
+    }
+}
