@@ -1,0 +1,10 @@
+namespace JalmeNia.BimCore.Enums
+{
+    /// <summary>
+    /// Where a listed parameter comes from.
+    /// </summary>
+    public enum ParameterSource
+    {
+        Family
+    }
+}
