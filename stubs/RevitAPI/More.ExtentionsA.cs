@@ -58,10 +58,18 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) =>
             NewFamilyInstance(location, symbol, null, structuralType);
 
-        /// <summary>An instance of the symbol at the location (facing +Y, hand +X) with the symbol's connectors.</summary>
+        /// <summary>
+        /// An instance of the symbol at the location (facing +Y, hand +X) with the symbol's connectors. Revit finds
+        /// the room and space it stands in from their geometry; the stand-in knows them by their location point only.
+        /// </summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType)
         {
             var fi = doc.Add(new FamilyInstance(symbol, location, level));
+            foreach (var s in doc.AllElements.OfType<SpatialElement>().Where(s => (s.Location as LocationPoint)?.Point.IsAlmostEqualTo(location, 1e-6) == true))
+            {
+                if (s is DB.Mechanical.Space) fi.SpaceId = s.Id;
+                if (s is DB.Architecture.Room) fi.RoomId = s.Id;
+            }
             foreach (Connector c in symbol.ConnectorManager.Connectors)
                 fi.MEPModel.ConnectorManager.AddConnector(location + c.Origin, c.BasisZ, c.Direction, c.Domain, c.Radius, null, c.Id);
             return fi;
