@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using JalmeNia.ElementExtentions.StorageClasses;
+using JalmeNia.BimCore.Services.ElementProviders;
 using JalmeNia.Geometry;
+using JalmeNia.Revit.Extentions.Common.Controls.SortMarkClasses.HellperClasses;
 using Xunit;
 
 public class RevitStubPartsTests
@@ -31,5 +33,27 @@ public class RevitStubPartsTests
         Assert.Equal(2, data.Items.Count);
         data.Delete(inserted);
         Assert.Same(kept, Assert.Single(data.Items));
+    }
+
+    [Fact]
+    public void ElementsProviderOfTypeReturnsTheElementsOfThatClass()
+    {
+        var doc = new Document();
+        var instance = doc.Add(new FamilyInstance());
+        doc.Add(new Level());
+        Assert.Same(instance, Assert.Single(new ElementsProviderOfType(typeof(FamilyInstance)).Provide(doc)));
+    }
+
+    [Fact]
+    public void AdditionalParamInfosAreRecognisedByTheirOwnCheckOnly()
+    {
+        var byConfig = AdditionalCalculatedParamInfoUtils.ConstructByConfigurationParamInfo();
+        var sortMark = AdditionalCalculatedParamInfoUtils.ConstructSortMarkNumberParameterData();
+        Assert.True(byConfig.Uid.IsByConfigParam());
+        Assert.False(byConfig.Uid.IsCalculatedSortMarkParamGuid());
+        Assert.True(AdditionalCalculatedParamInfoUtils.ConstructCreateSharedParamParamInfo().Uid.IsCreateSharedParamGuid());
+        Assert.True(sortMark.Uid.IsCalculatedSortMarkParamGuid() && sortMark.IsReadOnly);
+        Assert.False(byConfig.Uid.ToLowerInvariant().IsByConfigParam());
+        Assert.False(string.IsNullOrEmpty(byConfig.Name));
     }
 }

@@ -20,7 +20,6 @@ using JalmeNia.Global;
 using JalmeNia.Licensing;
 using JalmeNia.MepUtils;
 using JalmeNia.ProgressBar;
-using JalmeNia.Revit.Extentions.Calculate.Heating;
 using JalmeNia.Revit.Extentions.Common;
 using JalmeNia.Revit.Extentions.Common.FailuresPreprocessors;
 using JalmeNia.Revit.Extentions.Common.Forms;

@@ -590,7 +590,7 @@ public class Balancer
 		{
 			e.PressureDrop= p1.AsDouble();
 		}
-		p1= e.Element.GetParameter(BuiltInParameter.RBS_PIPE_FLOW_PARAM);
+		p1= e.Element.GetParameter(BuiltInParameter.RBS_PIPE_VELOCITY_PARAM);
 		if (p1!=null)
 		{
 			e.Velocity= p1.AsDouble();

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using JalmeNia.Revit.Extentions;
 using Autodesk.Revit.DB;
 using JalmeNia.Revit.RHeating.FamilyData;
-using JalmeNia.Revit.Extentions.Common.FormNotification;
 
 namespace JalmeNia.Revit.RHeating.Balance
 {

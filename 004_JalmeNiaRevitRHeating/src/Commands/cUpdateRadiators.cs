@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.Attributes;
 
 using Ac.Mui;
-using Ac.Gui.Forms;
 using Ac.Gui;
 
 namespace JalmeNia.Revit.RHeating.Commands
@@ -36,7 +35,7 @@ namespace JalmeNia.Revit.RHeating.Commands
 				{
 					// True limits the refresh to the current selection, in contrast to the
 					// whole-model command, which passes false.
-					r.RefreshRadiators3(true, Localization.GetString("commandRefreshRadiators1"));
+					r.RefreshRadiators3(true, Localization.GetString("commandRefreshRadiators2"));
 					return Result.Succeeded;
 				}
 			}

@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.Attributes;
 
 using Ac.Mui;
-using Ac.Gui.Forms;
 using Ac.Gui;
 
 namespace JalmeNia.Revit.RHeating.Commands
@@ -35,7 +34,7 @@ namespace JalmeNia.Revit.RHeating.Commands
 				{
 					// False refreshes radiators across the whole model; the localized string is
 					// the label passed to the refresh.
-					r.RefreshRadiators3(false, Localization.GetString("commandRefreshRadiators2"));
+					r.RefreshRadiators3(false, Localization.GetString("commandRefreshRadiators1"));
 					return Result.Succeeded;
 				}
 			}

@@ -6,12 +6,6 @@ using Autodesk.Revit.Attributes;
 
 using Ac.Mui;
 using Ac.Gui;
-using Ac.Gui.Forms;
-using Ac.Revit.DB.Extentions.F;
-using JalmeNia.Revit.RHeating.SystemSettings;
-using JalmeNia.Revit.RHeating.Geometry;
-using JalmeNia.Revit.RHeating.UI;
-using Ac.Gui.Controls;
 
 namespace JalmeNia.Revit.RHeating.Commands
 {

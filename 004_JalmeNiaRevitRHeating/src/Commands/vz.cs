@@ -8,7 +8,6 @@ using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.Attributes;
 
 using Ac.Mui;
-using Ac.Gui.Forms;
 using Ac.Gui;
 
 namespace JalmeNia.Revit.RHeating.Commands

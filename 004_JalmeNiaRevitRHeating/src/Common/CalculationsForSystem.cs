@@ -350,7 +350,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     try
                     {
-                        pressureDropB.Set(0);
+                        pressureDropB.Set(0.0);
                     }
                     catch
                     {
@@ -363,7 +363,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     try
                     {
-                        kvValue.Set(0);
+                        kvValue.Set(0.0);
                     }
                     catch
                     {
@@ -376,7 +376,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     try
                     {
-                        supplyAndReturn.Set(0);
+                        supplyAndReturn.Set(0.0);
                     }
                     catch
                     {
@@ -388,7 +388,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     try
                     {
-                        totalPressureDrop.Set(0);
+                        totalPressureDrop.Set(0.0);
                     }
                     catch
                     {
@@ -400,7 +400,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     try
                     {
-                        supplyLinePressureDrop.Set(0);
+                        supplyLinePressureDrop.Set(0.0);
                     }
                     catch
                     {
@@ -412,7 +412,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     try
                     {
-                        returnLinePressureDrop.Set(0);
+                        returnLinePressureDrop.Set(0.0);
                     }
                     catch
                     {

@@ -82,7 +82,8 @@ namespace JalmeNia.Revit.RHeating.FamilyData
             // 
             // imageListConnectorChange
             // 
-            this.imageListConnectorChange.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListConnectorChange.ImageStream")));
+            this.imageListConnectorChange.ImageSize = new System.Drawing.Size(64, 64);
+            for (int i = 0; i < 21; i++) this.imageListConnectorChange.Images.Add(new System.Drawing.Bitmap(64, 64)); // blank placeholders of the SRCP<nn>.PNG pictures
             this.imageListConnectorChange.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListConnectorChange.Images.SetKeyName(0, "SRCP99.PNG");
             this.imageListConnectorChange.Images.SetKeyName(1, "SRCP12.PNG");

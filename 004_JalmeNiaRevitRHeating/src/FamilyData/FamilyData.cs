@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using JalmeNia.Utilities.AppDomainUtils;
-using JalmeNia.GlobalConstants;
 
 namespace JalmeNia.Revit.RHeating.FamilyData
 {

@@ -1,6 +1,5 @@
 using JalmeNia.Revit.Extentions.Common.Controls;
 using JalmeNia.Revit.Extentions.Common.Controls.DataSerializations;
-using JalmeNia.Revit.Extentions.Common.Controls.Interfaces;
 using JalmeNia.Revit.RHeating;
 using System.Collections.Generic;
 

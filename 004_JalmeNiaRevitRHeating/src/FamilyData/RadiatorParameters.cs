@@ -12,9 +12,9 @@ using JalmeNia.Revit.UnitUtilities;
 using JalmeNia.Utilities;
 using Autodesk.Revit.UI;
 
-namespace JalmeNia.Revit.RHeating.Common
+namespace JalmeNia.Revit.RHeating.FamilyData
 {
-    public class RadiatorParametersRefresh
+    public partial class RadiatorParameters
     {
         private Parameter powerCalculatedP;
         private Parameter flowP;
@@ -28,22 +28,22 @@ namespace JalmeNia.Revit.RHeating.Common
         Dictionary<string, object> values;
         Dictionary<string, bool> isValueTheSame;
 
-        public RadiatorParametersRefresh()
+        public RadiatorParameters()
         {
             values = new Dictionary<string, object>();
             isValueTheSame = new Dictionary<string, bool>();
         }
 
-        public RadiatorParametersRefresh(Document document) : this()
+        public RadiatorParameters(Document document) : this()
         {
             _document = document;
         }
 
-        public RadiatorParametersRefresh(Element element) : this(element, false)
+        public RadiatorParameters(Element element) : this(element, false)
         {
         }
 
-        public RadiatorParametersRefresh(Element element, bool initInstance) : this()
+        public RadiatorParameters(Element element, bool initInstance) : this()
         {
             foreach (Parameter parameter in element.ParametersSet())
             {
@@ -375,9 +375,9 @@ namespace JalmeNia.Revit.RHeating.Common
         /// <summary>
         /// Each step reads what the step before it stored, so the order matters: the factor feeds
         /// the output, the output feeds the flow, and the flow feeds both pressure drops. Rounding
-        /// runs last so that no step computes from a rounded input.
+        /// runs last, and only when asked, so that no step computes from a rounded input.
         /// </summary>
-        public void Recalculate()
+        public void Recalculate(bool round)
         {
             this.UpdateFactor();
             this.UpdatePowerCalculated();
@@ -385,7 +385,7 @@ namespace JalmeNia.Revit.RHeating.Common
             this.UpdatePressureDropR();
             this.UpdatePressureDropV();
             this.UpdatePressureDrop();
-            this.Round();
+            if (round) this.Round();
         }
 
         public static List<InserRadiatorData> GetData(FamilySymbol oFamilySymbol, List<Element> relatedElements)
@@ -495,11 +495,11 @@ namespace JalmeNia.Revit.RHeating.Common
                             FamilySymbol reccomendedFs = null;
 
                             double factorTC = -1;
-                            RadiatorParametersRefresh rpr = null;
+                            RadiatorParameters rpr = null;
                             foreach (var symbolData in symbolsPower)
                             {
                                 factorTC = -1;
-                                rpr = new RadiatorParametersRefresh(symbolData.symbol);
+                                rpr = new RadiatorParameters(symbolData.symbol);
                                 double troom = rpr.GetTroom().DUT_CELSIUS_ToApi();
                                 double Power = 0;
                                 // When the type's own room temperature matches the zone within
@@ -681,7 +681,7 @@ namespace JalmeNia.Revit.RHeating.Common
         {
             try
             {
-                RadiatorParametersRefresh rpr = new RadiatorParametersRefresh(familyInstance, true);
+                RadiatorParameters rpr = new RadiatorParameters(familyInstance, true);
 
                 double power = 0;
                 // power is filled with the nominal power times the factor, and the flow below is

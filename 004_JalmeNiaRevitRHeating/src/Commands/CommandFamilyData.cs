@@ -1,0 +1,16 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+
+namespace JalmeNia.Revit.RHeating.Commands
+{
+	[Transaction(TransactionMode.Manual)]
+	[Regeneration(RegenerationOption.Manual)]
+	public class CommandFamilyData : RunnerCommand
+	{
+		internal override Result Run(CommandRunner r)
+		{
+			r.FamilyData();
+			return Result.Succeeded;
+		}
+	}
+}

@@ -1,0 +1,429 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using JalmeNia.Revit.RHeating;
+using JalmeNia.Revit.RHeating.Applications;
+using JalmeNia.Revit.RHeating.Balance;
+using JalmeNia.Revit.RHeating.Commands;
+using JalmeNia.Revit.RHeating.FamilyData;
+using Xunit;
+using Application = Autodesk.Revit.ApplicationServices.Application;
+using Form = System.Windows.Forms.Form;
+using Timer = System.Windows.Forms.Timer;
+
+// The jobs share static state (add-in settings, WinForms under Mono): their tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One test for each menu job, behind the licence check: the CommandRunner method the command runs, on the sample
+/// model, its dialogs answered as a user would.
+/// </summary>
+public class JobTests
+{
+    // Ids in example/SampleModel.xml: the radiators, their types, the supply and return mains, the spaces.
+    internal const long R1 = 100, R2 = 101, Type600 = 51, Type1000 = 52, SupplyMain = 200, ReturnMain = 250, Living = 70, Bath = 71;
+
+    static double Kv(Host h, long r) => h.Value(r, "Flow") * 3.6 / h.Value(Type600, "HelpFlow")
+        / Math.Sqrt((h.Value(r, "PressureDropB") + h.Value(r, "PressureDropV")) / 1e5);
+
+    [Fact]
+    public void CreateSharedParametersBindsThemToRadiatorsAndValves()
+    {
+        var h = new Host();
+        h.Runner.CreateSharedParameters();
+        Assert.True(h.Doc.ParameterBindings.Size >= 12);
+        Assert.Equal(0, h.Value(400, "PressureDropB"), 9);
+        Assert.NotNull(h[400].LookupParameter("Balanced"));
+        Assert.Single(h[R1].GetParameters("kvValue"));
+    }
+
+    [Fact]
+    public void EditRadiatorDataRecalculatesAnEditedRowAndSavesTheCatalogue()
+    {
+        var h = new Host();
+        string saved = Path.Combine(Path.GetTempPath(), "RHeatingCatalogue.txt");
+        File.Delete(saved);
+        File.Delete(Path.ChangeExtension(saved, ".rfa"));
+        string library = Path.Combine(JalmeNia.Revit.RHeating.CurrentComponent.ProgramDataFolder, "Metric Library");
+        using (new Dialogs()
+            .On<FamilyDataForm>(f =>
+            {
+                Dialogs.Find<RadioButton>(f, "radioButtonWallbased").Checked = true;
+                Menu(f, "menuItemOpen").PerformClick();
+            })
+            .On(f => f.Text == "Open", f => FileDialog(f, Path.Combine(library, "M-Radiator-Wall.txt"), "Open"))
+            .On(f => f is FamilyDataForm, f =>
+            {
+                DataGridView grid = Dialogs.All<DataGridView>(f).First();
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Type"].Value == "P22 600x600").Cells["Type"].Selected = true;
+                grid.ContextMenuStrip.Items.Find("menuItemRadiatorParameters", true)[0].PerformClick();
+            })
+            .On<RadiatorParametersForm>(f =>
+            {
+                Dialogs.Find<TextBox>(f, "Length").Text = "800";
+                Dialogs.Click(f, "buttonOK");
+            })
+            .On(f => f is FamilyDataForm, f => Menu(f, "menuItemSave").PerformClick())
+            .On(f => f.Text == "Save As" || f.Text == "Save", f => FileDialog(f, saved, "Save"))
+            .On(f => f is FamilyDataForm, f => Dialogs.Click(f, "buttonCancel")))
+        {
+            h.Runner.FamilyData();
+        }
+        string[] line = File.ReadAllLines(saved).First(l => l.StartsWith("P22 600x600,")).Split(',');
+        string[] header = File.ReadAllLines(saved)[0].Split(',').Select(c => c.Split('#')[0]).ToArray();
+        string Cell(string name) => line[Array.IndexOf(header, name)];
+        Assert.Equal("800", Cell("Length"));
+        Assert.Equal("1082.76", Cell("PowerCalculated"));   // 1696 W/m · 0.8 m · 0.798024
+        Assert.Equal("0.017", Cell("Flow"));                // 1082.76 W / (1.163 · 15 K) / 3600
+        Assert.True(File.Exists(Path.ChangeExtension(saved, ".rfa")));
+    }
+
+    static ToolStripItem Menu(Form f, string name) =>
+        Dialogs.Find<MenuStrip>(f, "menuStrip").Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).First(i => i.Name == name);
+
+    static void FileDialog(Form f, string file, string button)
+    {
+        Dialogs.All<ComboBox>(f).First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+        Dialogs.Click(f, button);
+    }
+
+    [Fact]
+    public void ModifyElementsWritesTheRadiatorParametersBack()
+    {
+        var h = new Host();
+        using (new Dialogs()
+            .On<ModifyElements>(f =>
+            {
+                DataGridView grid = Dialogs.All<DataGridView>(f).First();
+                grid.SelectAll();
+                grid.ContextMenuStrip.Items.Find("menuItemRadiatorParameters", true)[0].PerformClick();
+            })
+            .On<RadiatorParametersForm>(f =>
+            {
+                Dialogs.Find<TextBox>(f, "TemperatureValues").Text = "75;65;20";
+                Dialogs.Click(f, "buttonOK");
+            })
+            .On<ModifyElements>(f => Dialogs.Click(f, "buttonOK")))
+        {
+            h.Runner.ModifyElements();
+        }
+        Assert.Equal("75;65;20", h[Type1000].LookupParameter("TemperatureValues").AsString());
+        // Factor = ((ts − tr) / ln((ts − troom) / (tr − troom)) / FactorFSL) ^ n
+        Assert.Equal(Math.Pow(10 / Math.Log(55.0 / 45) / 49.83, 1.33), h.Value(Type1000, "Factor"), 6);
+    }
+
+    [Fact]
+    public void ModifyConnectorsSetsTheChosenConnectionPositions()
+    {
+        var h = new Host().Select(R1);
+        using (new Dialogs().On<ConnectorModifierForm>(f =>
+        {
+            ListView list = Dialogs.Find<ListView>(f, "listView");
+            list.Items.Cast<ListViewItem>().First(i => i.Text == "24" || i.Name == "24" || i.ImageKey.Contains("24")).Selected = true;
+            Dialogs.Click(f, "buttonOK");
+        }))
+        {
+            h.Runner.ModifyConnectors();
+        }
+        Assert.Equal(2, h.Value(Type1000, "SCP"));
+        Assert.Equal(4, h.Value(Type1000, "RCP"));
+    }
+
+    [Fact]
+    public void BalanceSystemThrottlesTheShorterCircuitAndCancelLeavesTheModel()
+    {
+        var h = new Host().Select(SupplyMain, ReturnMain);
+        using (new Dialogs().On<BalancingForm>(f => Dialogs.Click(f, "buttonCancel")))
+        {
+            h.Runner.BalanceSystem();
+        }
+        Assert.Equal(0, h.Value(R2, "PressureDropB"));
+        Assert.Equal(0, h.Value(R2, "Balanced"));
+
+        h.Select(SupplyMain, ReturnMain);
+        using (new Dialogs().On<BalancingForm>(f => Dialogs.Click(f, "buttonOK")))
+        {
+            h.Runner.BalanceSystem();
+        }
+        Assert.Equal(1, h.Value(R1, "Balanced"));
+        Assert.Equal(1, h.Value(R2, "Balanced"));
+        Assert.Equal(0, h.Value(R1, "PressureDropB"));
+        Assert.True(h.Value(R2, "PressureDropB") > 600);
+        Assert.Equal(0, h.Value(R1, "kvValue"));
+        Assert.Equal(Kv(h, R2), h.Value(R2, "kvValue"), 9);
+    }
+
+    [Fact]
+    public void DeleteBalanceDataClearsWhatBalancingWrote()
+    {
+        var h = new Host().Select(SupplyMain, ReturnMain);
+        foreach (long r in new[] { R1, R2 })
+        {
+            h[r].LookupParameter("PressureDropB").Set(300 * Host.Ft);
+            h[r].LookupParameter("kvValue").Set(0.5);
+            h[r].LookupParameter("Balanced").Set(1);
+        }
+        using (new Dialogs().Message("messageBalancingDataDeleteConfirm"))
+        {
+            h.Runner.DeleteBalanceData();
+        }
+        foreach (long r in new[] { R1, R2 })
+        {
+            Assert.Equal(0, h.Value(r, "PressureDropB"));
+            Assert.Equal(0, h.Value(r, "kvValue"));
+            Assert.Equal(0, h.Value(r, "Balanced"));
+        }
+    }
+
+    [Fact]
+    public void RefreshRadiatorParametersRecomputesFlowsForTheZoneTemperatures()
+    {
+        var h = new Host();
+        h[R1].LookupParameter("Flow").Set(0.0);
+        h[R2].LookupParameter("FactorTC").Set(0.0);
+        using (new Dialogs().Message("messageParameterUpdated"))
+        {
+            h.Runner.RefreshRadiatorParameters();
+        }
+        // R1's zone is at the catalogue's 20 °C: the type's factor; R2's at 24 °C: recomputed.
+        Assert.Equal(0.798024, h.Value(R1, "FactorTC"), 6);
+        Assert.Equal(1696 * 0.798024 / (1.163 * 15) / 3600, h.Value(R1, "Flow") * 28.316846592, 9);
+        Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
+    }
+
+    [Fact]
+    public void RefreshRadiatorsInAllRoomsUpdatesBothAndCancelRollsBack()
+    {
+        var h = new Host();
+        h[R2].LookupParameter("FactorTC").Set(0.0);
+        using (new Dialogs().Message("messageRadiatorsUpdated", "Cancel"))
+        {
+            h.Runner.RefreshRadiators3(false, "all");
+        }
+        Assert.Equal(0, h.Value(R2, "FactorTC"));
+        using (new Dialogs().Message("messageRadiatorsUpdated"))
+        {
+            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, h.Runner.RefreshRadiators3(false, "all"));
+        }
+        Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
+    }
+
+    [Fact]
+    public void RefreshRadiatorsInSelectedRoomsUpdatesOnlyThoseAndNeedsASelection()
+    {
+        var h = new Host();
+        using (new Dialogs().Message("messageNoRoomsSelected"))
+        {
+            Assert.Equal(Autodesk.Revit.UI.Result.Failed, h.Runner.RefreshRadiators3(true, "selected"));
+        }
+        h[R1].LookupParameter("FactorTC").Set(0.0);
+        h[R2].LookupParameter("FactorTC").Set(0.0);
+        h.Select(Bath);
+        using (new Dialogs().Message("messageRadiatorsUpdated"))
+        {
+            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, h.Runner.RefreshRadiators3(true, "selected"));
+        }
+        Assert.Equal(0, h.Value(R1, "FactorTC"));
+        Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
+    }
+
+    [Fact]
+    public void ShowSystemElementsListsTheSupplySystem()
+    {
+        var h = new Host().Select(SupplyMain);
+        int nodes = 0;
+        string title = null;
+        using (new Dialogs().On<BalancingForm>(f =>
+        {
+            title = f.Text;
+            nodes = Count(Dialogs.Find<TreeView>(f, "treeViewIn").Nodes);
+            Dialogs.Click(f, "buttonOK");
+        }))
+        {
+            h.Runner.ShowSystemElements();
+        }
+        Assert.Equal("Hydronic Supply", title);
+        Assert.Equal(10, nodes);   // main, tee, 2 branch pipes, elbow, riser, 2 valves, 2 radiators
+    }
+
+    static int Count(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Sum(n => 1 + Count(n.Nodes));
+
+    [Fact]
+    public void HelpAndUpdateOpenTheirAddresses()
+    {
+        var h = new Host();
+        string opened = null;
+        Ac.Gui.HttpLinkLauncher.Launcher = url => opened = url;
+        new EHelpWeb().Start(h.UiApp);
+        Assert.Equal("http://www.vendor.example/products/bim-solutions/mep-engineering-heating/e-help", opened);
+
+        string service = Path.Combine(Path.GetTempPath(), "RHeatingUpdates.xml");
+        File.WriteAllText(service, "<Builds><Build Package=\"JalmeNia.Heating\" App=\"RHeating\" VersionMajor=\"1\" VersionMinor=\"1\" VersionBuild=\"0\" UpdateUrl=\"http://updates.example/rheating-1.1\" /></Builds>");
+        Environment.SetEnvironmentVariable("JALMENIA_UPDATE_SERVICE", service);
+        try
+        {
+            var ui = new Autodesk.Revit.UI.UIControlledApplication(new Autodesk.Revit.ApplicationServices.ControlledApplication { Product = Autodesk.Revit.ApplicationServices.ProductType.MEP });
+            new JalmeNia.Revit.RHeating.Applications.StartUp().OnStartup(ui);
+            var menu = (Autodesk.Revit.UI.PulldownButton)ui.GetRibbonPanels("JalmeNia")[0].GetItems()[0];
+            Assert.Equal(typeof(commandUpdate).FullName, menu.GetItems().Last().ClassName);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("JALMENIA_UPDATE_SERVICE", null);
+        }
+        new commandUpdate().Start(h.UiApp);
+        Assert.Equal("http://updates.example/rheating-1.1", opened);
+    }
+
+    [Fact]
+    public void AboutShowsThePackageAndVersion()
+    {
+        string text = null;
+        using (new Dialogs().On(f => Dialogs.Message(f) != null, f => { text = Dialogs.Message(f); Dialogs.Click(f, "OK"); }))
+        {
+            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, new About().Start(new Host().UiApp));
+        }
+        Assert.Equal("JalmeNia Heating\n1.0.0\nHeating", text);
+    }
+}
+
+
+/// <summary>
+/// Plays Revit for a test as the host's part does: the add-in loaded once (StartUp.OnStartup), a model like the
+/// sample (example/SampleModel.xml) opened through the stand-in, a CommandRunner on its UIApplication.
+/// </summary>
+internal class Host
+{
+    public static readonly string Root = FindRoot();
+    public const double Ft = 0.3048;
+
+    static Host()
+    {
+        Result started = new StartUp().OnStartup(new UIControlledApplication(new ControlledApplication(new Application()) { Product = ProductType.MEP }));
+        Assert.Equal(Result.Succeeded, started);
+    }
+
+    public readonly Application App = new Application();
+    public readonly UIApplication UiApp;
+    public readonly Document Doc;
+
+    public Host(string model = "example/SampleModel.xml")
+    {
+        UiApp = new UIApplication(App);
+        Doc = App.OpenDocumentFile(Path.Combine(Root, model));
+    }
+
+    internal CommandRunner Runner => new CommandRunner(UiApp, null);
+
+    public Element this[long id] => Doc.GetElement(new ElementId(id));
+
+    public Host Select(params long[] ids)
+    {
+        UiApp.ActiveUIDocument.Selection.SetElementIds(ids.Select(i => new ElementId(i)).ToList());
+        return this;
+    }
+
+    /// <summary>The value of the element's own parameter: doubles in Pa (pressures) or as stored.</summary>
+    public double Value(long id, string name) => ValueOf(this[id], name);
+
+    public static double ValueOf(Element e, string name)
+    {
+        Parameter p = e.LookupParameter(name);
+        return p.StorageType == StorageType.Integer ? p.AsInteger()
+            : p.Definition.GetDataType() == SpecTypeId.PipingPressure ? p.AsDouble() / Ft : p.AsDouble();
+    }
+
+    static string FindRoot()
+    {
+        for (string d = AppDomain.CurrentDomain.BaseDirectory; d != null; d = Path.GetDirectoryName(d))
+        {
+            if (File.Exists(Path.Combine(d, "example", "SampleModel.xml"))) return d;
+        }
+        throw new DirectoryNotFoundException("example/SampleModel.xml");
+    }
+}
+
+/// <summary>
+/// Answers the modal dialogs a job shows, as a user would: each answer waits for the dialog it names (the form's type
+/// name, caption or message box text) and then acts on it. A dialog no answer expects is closed and reported.
+/// </summary>
+internal sealed class Dialogs : IDisposable
+{
+    readonly List<(Func<Form, bool> match, Action<Form> act)> answers = new List<(Func<Form, bool>, Action<Form>)>();
+    readonly List<string> unexpected = new List<string>();
+    Form acted;
+    readonly Timer timer = new Timer { Interval = 50 };
+    int waited;
+
+    public Dialogs()
+    {
+        timer.Tick += Tick;
+        timer.Start();
+    }
+
+    /// <summary>The text of a message box (Mono draws it; it keeps it in a field).</summary>
+    public static string Message(Form f) =>
+        f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
+
+    public static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true).First();
+
+    public static void Click(Form f, string buttonText) =>
+        All<Button>(f).First(b => b.Text == buttonText || b.Name == buttonText).PerformClick();
+
+    public static IEnumerable<T> All<T>(Control root) where T : Control =>
+        root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
+
+    public Dialogs On(Func<Form, bool> match, Action<Form> act)
+    {
+        answers.Add((match, act));
+        return this;
+    }
+
+    public Dialogs On<T>(Action<T> act) where T : Form => On(f => f is T, f => act((T)f));
+
+    /// <summary>Expects the message box with the text of the localisation key and presses the button.</summary>
+    public Dialogs Message(string key, string button = "OK") =>
+        On(f => Message(f) != null && Message(f).StartsWith(Ac.Mui.Localization.GetString(key).Split('{')[0]), f => Click(f, button));
+
+    void Tick(object sender, EventArgs e)
+    {
+        Form top = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+        if (top == null) return;
+        if (top != acted && answers.Count > 0 && answers[0].match(top))
+        {
+            var act = answers[0].act;
+            answers.RemoveAt(0);
+            acted = top;
+            waited = 0;
+            // Acted on from the message loop, not from this tick, so a dialog the action opens gets answered too.
+            top.BeginInvoke((Action)(() =>
+            {
+                try { act(top); }
+                catch (Exception ex) { unexpected.Add(top.GetType().Name + ": " + ex); }
+            }));
+        }
+        else if (++waited > 100)
+        {
+            unexpected.Add(top.GetType().Name + ": " + top.Text + " " + Message(top));
+            waited = 0;
+            top.DialogResult = DialogResult.Cancel;
+            top.Close();
+        }
+    }
+
+    /// <summary>Every answer was given and no other dialog was shown.</summary>
+    public void Dispose()
+    {
+        timer.Stop();
+        timer.Dispose();
+        Assert.True(unexpected.Count == 0, string.Join("\n", unexpected));
+        Assert.Empty(answers);
+    }
+}
