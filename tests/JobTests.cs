@@ -27,7 +27,7 @@ using Timer = System.Windows.Forms.Timer;
 public class JobTests
 {
     // Ids in example/SampleModel.xml: the radiators, their types, the supply and return mains, the spaces.
-    internal const long R1 = 100, R2 = 101, Type600 = 51, Type1000 = 52, SupplyMain = 200, ReturnMain = 250, Living = 70, Bath = 71;
+    internal const long R1 = 100, R2 = 101, Type600 = 51, Type1000 = 52, SupplyMain = 200, ReturnMain = 250, Bath = 71;
 
     static double Kv(Host h, long r) => h.Value(r, "Flow") * 3.6 / h.Value(Type600, "HelpFlow")
         / Math.Sqrt((h.Value(r, "PressureDropB") + h.Value(r, "PressureDropV")) / 1e5);
@@ -37,7 +37,7 @@ public class JobTests
     {
         var h = new Host();
         h.Runner.CreateSharedParameters();
-        Assert.True(h.Doc.ParameterBindings.Size >= 12);
+        Assert.Equal(12, h.Doc.ParameterBindings.Size);
         Assert.Equal(0, h.Value(400, "PressureDropB"), 9);
         Assert.NotNull(h[400].LookupParameter("Balanced"));
         Assert.Single(h[R1].GetParameters("kvValue"));
@@ -50,7 +50,7 @@ public class JobTests
         string saved = Path.Combine(Path.GetTempPath(), "RHeatingCatalogue.txt");
         File.Delete(saved);
         File.Delete(Path.ChangeExtension(saved, ".rfa"));
-        string library = Path.Combine(JalmeNia.Revit.RHeating.CurrentComponent.ProgramDataFolder, "Metric Library");
+        string library = Path.Combine(CurrentComponent.ProgramDataFolder, "Metric Library");
         using (new Dialogs()
             .On<FamilyDataForm>(f =>
             {
@@ -95,6 +95,30 @@ public class JobTests
     }
 
     [Fact]
+    public void InsertElementsPutsALibraryRadiatorInTheRoomWithoutOne()
+    {
+        var h = new Host();
+        h.Doc.Delete(new ElementId(R2));
+        using (new Dialogs()
+            .On(f => f.GetType().Name == "InsertElementsForm", f =>
+            {
+                ComboBox families = Dialogs.All<ComboBox>(f).First();
+                families.SelectedIndex = families.Items.IndexOf("M-Radiator-Wall");
+                Dialogs.Click(f, "OK");
+            })
+            .Message("messageRadiatorsInserted"))
+        {
+            Assert.Equal(Result.Succeeded, h.Runner.InsertElements());
+        }
+        // The sample's radiators are of the library's wall family: its loaded types are offered.
+        FamilyInstance inserted = new FilteredElementCollector(h.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+            .Single(fi => fi.Space?.Id.Value == Bath);
+        Assert.Equal(Type1000, inserted.Symbol.Id.Value);
+        Assert.Equal(2, inserted.MEPModel.ConnectorManager.Connectors.Size);
+        Assert.True(CommandRunner.IsRadiator(inserted));
+    }
+
+    [Fact]
     public void ModifyElementsWritesTheRadiatorParametersBack()
     {
         var h = new Host();
@@ -115,8 +139,10 @@ public class JobTests
             h.Runner.ModifyElements();
         }
         Assert.Equal("75;65;20", h[Type1000].LookupParameter("TemperatureValues").AsString());
-        // Factor = ((ts − tr) / ln((ts − troom) / (tr − troom)) / FactorFSL) ^ n
-        Assert.Equal(Math.Pow(10 / Math.Log(55.0 / 45) / 49.83, 1.33), h.Value(Type1000, "Factor"), 6);
+        // Factor = ((ts − tr) / ln((ts − troom) / (tr − troom)) / FactorFSL) ^ n, the flow from FSL · length · factor.
+        double factor = Math.Pow(10 / Math.Log(55.0 / 45) / 49.83, 1.33);
+        Assert.Equal(factor, h.Value(Type1000, "Factor"), 6);
+        Assert.Equal(1696 * factor / (1.163 * 10) / 3600, h.Value(R1, "Flow") * 28.316846592, 6);
     }
 
     [Fact]
@@ -126,7 +152,7 @@ public class JobTests
         using (new Dialogs().On<ConnectorModifierForm>(f =>
         {
             ListView list = Dialogs.Find<ListView>(f, "listView");
-            list.Items.Cast<ListViewItem>().First(i => i.Text == "24" || i.Name == "24" || i.ImageKey.Contains("24")).Selected = true;
+            list.Items.Cast<ListViewItem>().First(i => (string)i.Tag == "24").Selected = true;
             Dialogs.Click(f, "buttonOK");
         }))
         {
@@ -134,6 +160,50 @@ public class JobTests
         }
         Assert.Equal(2, h.Value(Type1000, "SCP"));
         Assert.Equal(4, h.Value(Type1000, "RCP"));
+        Assert.Equal(15, h.Value(Type1000, "Nominal Diameter") * 304.8, 6);
+        Assert.Equal("70;55;20", h[Type1000].LookupParameter("TemperatureValues").AsString());
+    }
+
+    [Fact]
+    public void AddPipesPutsTheValvesAndPipesOnAFreeRadiator()
+    {
+        var h = new Host();
+        h.Doc.Delete(new List<ElementId> { new ElementId(401), new ElementId(403) });   // R2's valves
+        h.Select(R2);
+        int before = new FilteredElementCollector(h.Doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).Count();
+        string count = null;
+        using (new Dialogs()
+            .On(f => f.GetType().Name == "FormRuleParameterSetSet", f =>
+            {
+                ((ComboBox)Editor(f, "Supply", "Supply Pipe Accessory")).SelectedItem = "Radiator Valve: DN15";
+                ((ComboBox)Editor(f, "Return", "Return Pipe Accessory")).SelectedItem = "Lockshield Valve: DN15";
+                ((ComboBox)Editor(f, "Common Data", "Pipe Type")).SelectedItem = "Steel";
+                Editor(f, "Common Data", "Elevation from Radiator Level").Text = "-150";
+                Editor(f, "Common Data", "Horizontal Distance").Text = "300";
+                Dialogs.Click(f, "OK");
+            })
+            .On(f => Dialogs.Message(f) != null, f => { count = Dialogs.Message(f); Dialogs.Click(f, "OK"); }))
+        {
+            h.Runner.AddPipes2Connectors();
+        }
+        var pipes = new FilteredElementCollector(h.Doc).OfClass(typeof(Autodesk.Revit.DB.Plumbing.Pipe)).Cast<MEPCurve>().ToList();
+        Assert.Equal(4, pipes.Count - before);   // per connector: a drop to the elevation and a run into the room
+        Assert.Equal("4 pipes were added.", count);
+        foreach (Connector c in ((FamilyInstance)h[R2]).MEPModel.ConnectorManager.Connectors)
+        {
+            var valve = (FamilyInstance)c.AllRefs.Cast<Connector>().Single().Owner;
+            Assert.Equal(c.Direction == FlowDirectionType.In ? 45 : 47, valve.Symbol.Id.Value);
+            Connector outlet = valve.MEPModel.ConnectorManager.Connectors.Cast<Connector>().Single(v => !v.IsConnectedTo(c));
+            var drop = (MEPCurve)outlet.AllRefs.Cast<Connector>().Single().Owner;
+            Assert.Contains(drop.ConnectorManager.Connectors.Cast<Connector>(), e => Math.Abs(e.Origin.Z * 304.8 + 150) < 1e-6);
+        }
+    }
+
+    /// <summary>The editor of the row with this caption in the group box with this caption.</summary>
+    static Control Editor(Form f, string group, string caption)
+    {
+        var controls = Dialogs.All<GroupBox>(f).First(g => g.Text == group).Controls.Cast<Control>().ToList();
+        return controls[controls.FindIndex(c => c is Label && c.Text == caption) + 1];
     }
 
     [Fact]
@@ -210,7 +280,7 @@ public class JobTests
         Assert.Equal(0, h.Value(R2, "FactorTC"));
         using (new Dialogs().Message("messageRadiatorsUpdated"))
         {
-            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, h.Runner.RefreshRadiators3(false, "all"));
+            Assert.Equal(Result.Succeeded, h.Runner.RefreshRadiators3(false, "all"));
         }
         Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
     }
@@ -221,14 +291,14 @@ public class JobTests
         var h = new Host();
         using (new Dialogs().Message("messageNoRoomsSelected"))
         {
-            Assert.Equal(Autodesk.Revit.UI.Result.Failed, h.Runner.RefreshRadiators3(true, "selected"));
+            Assert.Equal(Result.Failed, h.Runner.RefreshRadiators3(true, "selected"));
         }
         h[R1].LookupParameter("FactorTC").Set(0.0);
         h[R2].LookupParameter("FactorTC").Set(0.0);
         h.Select(Bath);
         using (new Dialogs().Message("messageRadiatorsUpdated"))
         {
-            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, h.Runner.RefreshRadiators3(true, "selected"));
+            Assert.Equal(Result.Succeeded, h.Runner.RefreshRadiators3(true, "selected"));
         }
         Assert.Equal(0, h.Value(R1, "FactorTC"));
         Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
@@ -256,10 +326,35 @@ public class JobTests
     static int Count(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Sum(n => 1 + Count(n.Nodes));
 
     [Fact]
+    public void ProjectFamilyBrowserPostsTheDraggedTypeForPlacement()
+    {
+        var h = new Host();
+        string[] categories = null;
+        using (new Dialogs()
+            .On(f => f.GetType().Name == "CategoryBrowserForm", f =>
+            {
+                TreeView tree = Dialogs.All<TreeView>(f).First();
+                categories = tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                TreeNode type = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).SelectMany(n => n.Nodes.Cast<TreeNode>())
+                    .First(n => n.Text == "P22 600x1000");
+                // The user drags the type out of the browser.
+                typeof(TreeView).GetMethod("OnItemDrag", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new ItemDragEventArgs(MouseButtons.Left, type) });
+            })
+            .On(f => f.GetType().Name == "CategoryBrowserForm", f => Dialogs.Click(f, "buttonClose")))
+        {
+            h.Runner.ShowProjectFamilyBrowser();
+        }
+        Assert.Equal(new[] { "Mechanical Equipment", "Pipe Fittings" }, categories.OrderBy(c => c));
+        Assert.Equal(Type1000, h.UiApp.ActiveUIDocument.PostedPlacements.Single().Id.Value);
+    }
+
+    [Fact]
     public void HelpAndUpdateOpenTheirAddresses()
     {
         var h = new Host();
         string opened = null;
+        Action<string> browser = Ac.Gui.HttpLinkLauncher.Launcher;
         Ac.Gui.HttpLinkLauncher.Launcher = url => opened = url;
         new EHelpWeb().Start(h.UiApp);
         Assert.Equal("http://www.vendor.example/products/bim-solutions/mep-engineering-heating/e-help", opened);
@@ -269,9 +364,9 @@ public class JobTests
         Environment.SetEnvironmentVariable("JALMENIA_UPDATE_SERVICE", service);
         try
         {
-            var ui = new Autodesk.Revit.UI.UIControlledApplication(new Autodesk.Revit.ApplicationServices.ControlledApplication { Product = Autodesk.Revit.ApplicationServices.ProductType.MEP });
-            new JalmeNia.Revit.RHeating.Applications.StartUp().OnStartup(ui);
-            var menu = (Autodesk.Revit.UI.PulldownButton)ui.GetRibbonPanels("JalmeNia")[0].GetItems()[0];
+            var ui = new UIControlledApplication(new ControlledApplication { Product = ProductType.MEP });
+            new StartUp().OnStartup(ui);
+            var menu = (PulldownButton)ui.GetRibbonPanels("JalmeNia")[0].GetItems()[0];
             Assert.Equal(typeof(commandUpdate).FullName, menu.GetItems().Last().ClassName);
         }
         finally
@@ -279,6 +374,7 @@ public class JobTests
             Environment.SetEnvironmentVariable("JALMENIA_UPDATE_SERVICE", null);
         }
         new commandUpdate().Start(h.UiApp);
+        Ac.Gui.HttpLinkLauncher.Launcher = browser;
         Assert.Equal("http://updates.example/rheating-1.1", opened);
     }
 
@@ -288,12 +384,11 @@ public class JobTests
         string text = null;
         using (new Dialogs().On(f => Dialogs.Message(f) != null, f => { text = Dialogs.Message(f); Dialogs.Click(f, "OK"); }))
         {
-            Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, new About().Start(new Host().UiApp));
+            Assert.Equal(Result.Succeeded, new About().Start(new Host().UiApp));
         }
         Assert.Equal("JalmeNia Heating\n1.0.0\nHeating", text);
     }
 }
-
 
 /// <summary>
 /// Plays Revit for a test as the host's part does: the add-in loaded once (StartUp.OnStartup), a model like the
@@ -314,10 +409,10 @@ internal class Host
     public readonly UIApplication UiApp;
     public readonly Document Doc;
 
-    public Host(string model = "example/SampleModel.xml")
+    public Host()
     {
         UiApp = new UIApplication(App);
-        Doc = App.OpenDocumentFile(Path.Combine(Root, model));
+        Doc = App.OpenDocumentFile(Path.Combine(Root, "example", "SampleModel.xml"));
     }
 
     internal CommandRunner Runner => new CommandRunner(UiApp, null);
@@ -331,11 +426,9 @@ internal class Host
     }
 
     /// <summary>The value of the element's own parameter: doubles in Pa (pressures) or as stored.</summary>
-    public double Value(long id, string name) => ValueOf(this[id], name);
-
-    public static double ValueOf(Element e, string name)
+    public double Value(long id, string name)
     {
-        Parameter p = e.LookupParameter(name);
+        Parameter p = this[id].LookupParameter(name);
         return p.StorageType == StorageType.Integer ? p.AsInteger()
             : p.Definition.GetDataType() == SpecTypeId.PipingPressure ? p.AsDouble() / Ft : p.AsDouble();
     }
@@ -358,9 +451,9 @@ internal sealed class Dialogs : IDisposable
 {
     readonly List<(Func<Form, bool> match, Action<Form> act)> answers = new List<(Func<Form, bool>, Action<Form>)>();
     readonly List<string> unexpected = new List<string>();
-    Form acted;
     readonly Timer timer = new Timer { Interval = 50 };
-    int waited;
+    Form acted, shown;
+    int settled, waited;
 
     public Dialogs()
     {
@@ -394,14 +487,27 @@ internal sealed class Dialogs : IDisposable
 
     void Tick(object sender, EventArgs e)
     {
-        Form top = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+        // The dialog the user can act on: a form that shows a modal dialog is disabled until the dialog has returned.
+        Form top = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Enabled);
         if (top == null) return;
+        // A dialog is answered once it has been up a little while (Mono's file dialog fills its list first).
+        settled = top == shown ? settled + 1 : 0;
+        shown = top;
+        if (settled < 4) return;
         if (top != acted && answers.Count > 0 && answers[0].match(top))
         {
             var act = answers[0].act;
             answers.RemoveAt(0);
             acted = top;
             waited = 0;
+            EventHandler hidden = null;
+            hidden = (s, _) =>
+            {
+                if (top.Visible) return;
+                top.VisibleChanged -= hidden;
+                if (acted == top) acted = null;
+            };
+            top.VisibleChanged += hidden;
             // Acted on from the message loop, not from this tick, so a dialog the action opens gets answered too.
             top.BeginInvoke((Action)(() =>
             {
