@@ -16,7 +16,6 @@ namespace Autodesk.Revit.DB
     {
         Undefined = 0, Normal = 1, DuctMounted = 2, JunctionBox = 3, AttachesTo = 4, BreaksInto = 5, Elbow = 6, Tee = 7,
         Transition = 8, Cross = 9, Cap = 10, TapPerpendicular = 11, TapAdjustable = 12, Offset = 13, Union = 14,
-        ValveBreaksInto = 26, ValveNormal = 27, PipeFlange = 31,
     }
 
     public enum RoutingPreferenceRuleGroupType { Undefined = -1, Segments = 0, Elbows, Junctions, Crosses, Transitions, Unions, MechanicalJoints, Caps }
@@ -42,7 +41,6 @@ namespace Autodesk.Revit.DB
         public ConnectorType ConnectorType { get; set; } = ConnectorType.End;
         public double Radius { get; set; }
         public double Angle { get; set; }
-        public string Description { get; set; } = "";
         public MEPSystem MEPSystem { get => system; set { var o = system; Owner?.Log(() => system = o); system = value; } }
 
         public bool IsConnected => joined.Count > 0;
@@ -75,13 +73,8 @@ namespace Autodesk.Revit.DB
     public partial class ConnectorSet : APIObject, IEnumerable
     {
         readonly List<Connector> items;
-        public ConnectorSet() { items = new List<Connector>(); }
         internal ConnectorSet(IEnumerable<Connector> c) { items = c.ToList(); }
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public bool Contains(Connector c) => items.Contains(c);
-        public bool Insert(Connector c) { if (items.Contains(c)) return false; items.Add(c); return true; }
-        public int Erase(Connector c) => items.Remove(c) ? 1 : 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -90,7 +83,6 @@ namespace Autodesk.Revit.DB
         internal readonly List<Connector> connectors = new List<Connector>();
         public Element Owner { get; internal set; }
         public ConnectorSet Connectors => new ConnectorSet(connectors);
-        public ConnectorSet UnusedConnectors => new ConnectorSet(connectors.Where(c => !c.IsConnected));
         public Connector Lookup(int index) => connectors.FirstOrDefault(c => c.Id == index);
 
         /// <summary>Stand-in: adds a connector (Id = <paramref name="id"/>, or the next free one).</summary>
@@ -124,13 +116,6 @@ namespace Autodesk.Revit.DB
         public ConnectorManager ConnectorManager { get; }
         /// <summary>The system of the curve's connectors.</summary>
         public MEPSystem MEPSystem => ConnectorManager.connectors.Select(c => c.MEPSystem).FirstOrDefault(s => s != null);
-        public Level ReferenceLevel => Document?.GetElement(LevelId) as Level;
-
-        public double Diameter
-        {
-            get => get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)?.AsDouble() ?? 0;
-            set => get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)?.Set(value);
-        }
 
         /// <summary>A LocationCurve from the first to the second connector.</summary>
         public override Location Location
@@ -170,8 +155,6 @@ namespace Autodesk.Revit.DB
         public int GetNumberOfRules(RoutingPreferenceRuleGroupType groupType) => Group(groupType).Count;
         public RoutingPreferenceRule GetRule(RoutingPreferenceRuleGroupType groupType, int index) => Group(groupType)[index];
         public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule) => Group(groupType).Add(rule);
-        public void AddRule(RoutingPreferenceRuleGroupType groupType, RoutingPreferenceRule rule, int index) => Group(groupType).Insert(index, rule);
-        public void RemoveRule(RoutingPreferenceRuleGroupType groupType, int index) => Group(groupType).RemoveAt(index);
     }
 
     public partial class MEPSystem : Element
@@ -197,16 +180,10 @@ namespace Autodesk.Revit.DB.Plumbing
 
     public partial class PipingSystem : MEPSystem
     {
-        public void Add(ConnectorSet connectors)
-        {
-            foreach (Connector c in connectors) c.MEPSystem = this;
-        }
     }
 
     public partial class Pipe : MEPCurve
     {
-        public PipeType PipeType => Document?.GetElement(GetTypeId()) as PipeType;
-
         /// <summary>A pipe from <paramref name="startConnector"/>'s origin to <paramref name="endPoint"/>, joined to it.</summary>
         public static Pipe Create(Document document, ElementId pipeTypeId, ElementId levelId, Connector startConnector, XYZ endPoint)
         {

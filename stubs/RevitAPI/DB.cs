@@ -11,12 +11,9 @@ namespace Autodesk.Revit.DB
     public partial class ElementId : IEquatable<ElementId>, IComparable<ElementId>
     {
         public ElementId(long id) { Value = id; }
-        public ElementId(int id) { Value = id; }
         public ElementId(BuiltInCategory id) { Value = (long)id; }
-        public ElementId(BuiltInParameter id) { Value = (long)id; }
 
         public long Value { get; }
-        public int IntegerValue => (int)Value;
         public static ElementId InvalidElementId => new ElementId(-1L);
 
         public bool Equals(ElementId other) => !(other is null) && other.Value == Value;
@@ -35,7 +32,6 @@ namespace Autodesk.Revit.DB
 
         public string TypeId { get; set; }
         public bool Empty() => TypeId.Length == 0;
-        public void Clear() => TypeId = "";
 
         public bool Equals(ForgeTypeId other) => !(other is null) && other.TypeId == TypeId;
         public override bool Equals(object obj) => Equals(obj as ForgeTypeId);
@@ -123,24 +119,19 @@ namespace Autodesk.Revit.DB
         public static bool IsUnit(ForgeTypeId unit) => unit != null && table.ContainsKey(unit.TypeId);
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unit) { var f = Get(unit); return value * f.k + f.o; }
         public static double ConvertToInternalUnits(double value, ForgeTypeId unit) { var f = Get(unit); return (value - f.o) / f.k; }
-        public static double Convert(double value, ForgeTypeId from, ForgeTypeId to) => ConvertFromInternalUnits(ConvertToInternalUnits(value, from), to);
-        public static bool IsMeasurableSpec(ForgeTypeId spec) => Units.DefaultUnit(spec, DisplayUnit.METRIC) != null;
     }
 
     public partial class FormatOptions
     {
-        public FormatOptions() { }
         public FormatOptions(ForgeTypeId unitTypeId) { unit = unitTypeId; }
         ForgeTypeId unit;
         public bool UseDefault { get; set; }
         public ForgeTypeId GetUnitTypeId() => unit;
-        public void SetUnitTypeId(ForgeTypeId unitTypeId) => unit = unitTypeId;
     }
 
     /// <summary>A document's display units per spec; specs not set use the defaults of the unit system.</summary>
     public partial class Units
     {
-        public Units(UnitSystem unitSystem) { system = unitSystem == UnitSystem.Metric ? DisplayUnit.METRIC : DisplayUnit.IMPERIAL; }
         internal Units(DisplayUnit unitSystem) { system = unitSystem; }
         readonly DisplayUnit system;
         internal readonly Dictionary<ForgeTypeId, ForgeTypeId> set = new Dictionary<ForgeTypeId, ForgeTypeId>();
@@ -164,13 +155,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum UnitSystem { Imperial = 0, Metric = 1 }
     public enum DisplayUnit { IMPERIAL = 1, METRIC = 2 }
     public enum StorageType { None = 0, Integer = 1, Double = 2, String = 3, ElementId = 4 }
 
     public enum BuiltInCategory
     {
-        INVALID = -1,
         OST_Rooms = -2000160,
         OST_GenericModel = -2000151,
         OST_MechanicalEquipment = -2001140,
@@ -187,7 +176,6 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         RBS_PIPE_DIAMETER_PARAM = -1140221,
-        RBS_PIPE_FLOW_PARAM = -1140222,
         RBS_PIPE_VELOCITY_PARAM = -1140223,
         RBS_PIPE_FLUID_DENSITY_PARAM = -1140224,
         RBS_PIPE_FLOW_DIRECTION_PARAM = -1140225,
@@ -211,7 +199,6 @@ namespace Autodesk.Revit.DB
 
         public ElementId Id { get; }
         public string Name { get; }
-        public BuiltInCategory BuiltInCategory => (BuiltInCategory)Id.Value;
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => Get((long)categoryId);
         public static Category GetCategory(Document document, ElementId categoryId) => Get(categoryId.Value);
@@ -263,7 +250,6 @@ namespace Autodesk.Revit.DB
         public bool IsReadOnly { get; set; }
         public Element Element { get; internal set; }
         public bool HasValue => value != null;
-        public ElementId Id => new ElementId((long)((Definition as InternalDefinition)?.BuiltInParameter ?? BuiltInParameter.INVALID));
 
         public double AsDouble() => StorageType == StorageType.Double && value is double d ? d : 0;
         public int AsInteger() => StorageType == StorageType.Integer && value is int i ? i : 0;
@@ -312,12 +298,7 @@ namespace Autodesk.Revit.DB
     public partial class ParameterSet : APIObject, IEnumerable
     {
         readonly List<Parameter> items;
-        public ParameterSet() { items = new List<Parameter>(); }
         internal ParameterSet(IEnumerable<Parameter> p) { items = p.ToList(); }
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public bool Contains(Parameter p) => items.Contains(p);
-        public bool Insert(Parameter p) { if (items.Contains(p)) return false; items.Add(p); return true; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -325,11 +306,8 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Element> items = new List<Element>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Contains(Element e) => items.Any(x => Same(x, e));
         public bool Insert(Element e) { if (Contains(e)) return false; items.Add(e); return true; }
-        public int Erase(Element e) => items.RemoveAll(x => Same(x, e));
-        public void Clear() => items.Clear();
         public IEnumerator GetEnumerator() => items.GetEnumerator();
         static bool Same(Element a, Element b) => ReferenceEquals(a, b) || (a != null && b != null && a.Document == b.Document && a.Id == b.Id && a.Id != ElementId.InvalidElementId);
     }
@@ -346,7 +324,6 @@ namespace Autodesk.Revit.DB
         public virtual string Name { get; set; } = "";
         public Category Category { get; set; }
         public Document Document { get; internal set; }
-        public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
 
         public ElementId LevelId { get => levelId; set { var old = levelId; Log(() => levelId = old); levelId = value ?? ElementId.InvalidElementId; } }
 
@@ -405,7 +382,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Family : Element
     {
-        public Category FamilyCategory { get => Category; set => Category = value; }
         public ISet<ElementId> GetFamilySymbolIds() =>
             new HashSet<ElementId>(Document?.AllElements.OfType<FamilySymbol>().Where(s => s.FamilyId == Id).Select(s => s.Id) ?? Enumerable.Empty<ElementId>());
     }
@@ -420,7 +396,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Instance : Element
     {
-        public Transform GetTransform() => Transform.Identity;
     }
 
     public partial class FamilyInstance : Instance
@@ -438,7 +413,6 @@ namespace Autodesk.Revit.DB
 
         public FamilySymbol Symbol => Document?.GetElement(GetTypeId()) as FamilySymbol;
         public ElementId HostId { get; set; } = ElementId.InvalidElementId;
-        public Element Host => Document?.GetElement(HostId);
         public XYZ FacingOrientation { get => facing; set { var o = facing; Log(() => facing = o); facing = value; } }
         public XYZ HandOrientation { get => hand; set { var o = hand; Log(() => hand = o); hand = value; } }
         public ElementId SpaceId { get; set; } = ElementId.InvalidElementId;
@@ -466,7 +440,6 @@ namespace Autodesk.Revit.DB
     public partial class Level : Element
     {
         public double Elevation { get; set; }
-        public double ProjectElevation => Elevation;
     }
 
     public partial class View : Element { }
@@ -498,8 +471,6 @@ namespace Autodesk.Revit.DB
     public partial class Location : APIObject
     {
         internal Element owner;
-        public bool Move(XYZ translation) { owner?.ApplyTransform(Transform.CreateTranslation(translation)); return owner != null; }
-        public bool Rotate(Line axis, double angle) { owner?.ApplyTransform(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin)); return owner != null; }
     }
 
     public partial class LocationPoint : Location
@@ -507,7 +478,6 @@ namespace Autodesk.Revit.DB
         XYZ point;
         public LocationPoint(XYZ point) { this.point = point; }
         public XYZ Point { get => point; set { var o = point; owner?.Log(() => point = o); point = value; } }
-        public double Rotation => owner is FamilyInstance fi ? XYZ.BasisX.AngleOnPlaneTo(fi.HandOrientation, XYZ.BasisZ) : 0;
     }
 
     public partial class LocationCurve : Location
@@ -520,20 +490,13 @@ namespace Autodesk.Revit.DB
     public partial class Reference : APIObject
     {
         public Reference(Element element) { ElementId = element.Id; }
-        /// <summary>Stand-in: a reference to the element with this id (as a pick returns it).</summary>
-        public Reference(ElementId elementId) { ElementId = elementId; }
         public ElementId ElementId { get; }
-        public XYZ GlobalPoint { get; set; }
     }
 
     public static partial class ElementTransformUtils
     {
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle) =>
             document.GetElement(elementToRotate)?.ApplyTransform(Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
-        public static void RotateElements(Document document, ICollection<ElementId> elementsToRotate, Line axis, double angle)
-        {
-            foreach (var id in elementsToRotate) RotateElement(document, id, axis, angle);
-        }
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation) =>
             document.GetElement(elementToMove)?.ApplyTransform(Transform.CreateTranslation(translation));
     }
@@ -553,8 +516,6 @@ namespace Autodesk.Revit.DB
     {
         readonly List<FamilyParameter> items;
         internal FamilyParameterSet(List<FamilyParameter> items) { this.items = items; }
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -562,17 +523,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<FamilyParameter> parameters = new List<FamilyParameter>();
         public FamilyParameterSet Parameters => new FamilyParameterSet(parameters);
-        public IList<FamilyParameter> GetParameters() => parameters.ToList();
-        public FamilyParameter get_Parameter(string name) => parameters.FirstOrDefault(p => p.Definition.Name == name);
-
-        public FamilyParameter AddParameter(string parameterName, ForgeTypeId groupTypeId, ForgeTypeId specTypeId, bool isInstance)
-        {
-            var st = specTypeId == SpecTypeId.String.Text ? StorageType.String
-                : specTypeId == SpecTypeId.Boolean.YesNo || specTypeId == SpecTypeId.Int.Integer ? StorageType.Integer : StorageType.Double;
-            var p = new FamilyParameter(new InternalDefinition(parameterName, BuiltInParameter.INVALID, specTypeId), st, isInstance);
-            parameters.Add(p);
-            return p;
-        }
     }
 
     /// <summary>Filters the document's elements in place; every filter returns this.</summary>
@@ -580,11 +530,6 @@ namespace Autodesk.Revit.DB
     {
         List<Element> items;
         public FilteredElementCollector(Document document) { items = document.AllElements.ToList(); }
-        public FilteredElementCollector(Document document, ElementId viewId) : this(document) { }
-        public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)
-        {
-            items = elementIds.Select(document.GetElement).Where(e => e != null).ToList();
-        }
 
         FilteredElementCollector Where(Func<Element, bool> f) { items = items.Where(f).ToList(); return this; }
         public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
@@ -592,13 +537,8 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfCategoryId(ElementId categoryId) => Where(e => e.Category != null && e.Category.Id == categoryId);
         public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
         public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
-        public FilteredElementCollector Excluding(ICollection<ElementId> ids) => Where(e => !ids.Contains(e.Id));
 
-        public IList<Element> ToElements() => items.ToList();
-        public ICollection<ElementId> ToElementIds() => items.Select(e => e.Id).ToList();
-        public Element FirstElement() => items.FirstOrDefault();
         public ElementId FirstElementId() => items.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => items.Count;
         public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

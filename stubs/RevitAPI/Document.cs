@@ -53,7 +53,6 @@ namespace Autodesk.Revit.DB
         public View ActiveView { get => activeView ?? (activeView = AllElements.OfType<View>().FirstOrDefault() ?? new View { Name = "3D View" }); set => activeView = value; }
 
         public Units GetUnits() => units ?? (units = new Units(DisplayUnitSystem));
-        public void SetUnits(Units u) => units = u;
 
         internal IEnumerable<Element> AllElements => order;
 
@@ -71,8 +70,6 @@ namespace Autodesk.Revit.DB
         void Remove(Element e) { order.Remove(e); byId.Remove(e.Id); }
 
         public Element GetElement(ElementId id) => id != null && byId.TryGetValue(id, out var e) ? e : null;
-        public Element GetElement(string uniqueId) => order.FirstOrDefault(e => e.UniqueId == uniqueId);
-        public Element GetElement(Reference reference) => reference == null ? null : GetElement(reference.ElementId);
 
         public ICollection<ElementId> Delete(ElementId elementId) => Delete(new List<ElementId> { elementId });
 
@@ -101,7 +98,6 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
-        public bool Close() => Close(true);
         public bool Close(bool saveModified)
         {
             if (saveModified && PathName != "" && !IsLinked) Save();
@@ -126,16 +122,6 @@ namespace Autodesk.Revit.DB
         readonly List<Action> undo = new List<Action>();
         int scopes;
         bool undoing;
-
-        internal readonly List<TransactionBase> openScopes = new List<TransactionBase>();
-
-        /// <summary>Stand-in: rolls back the transactions and groups left open (as Revit does when a command ends); returns how many.</summary>
-        public int RollBackOpenTransactions()
-        {
-            int n = openScopes.Count;
-            for (int i = openScopes.Count - 1; i >= 0; i--) if (i < openScopes.Count) openScopes[i].RollBack();
-            return n;
-        }
 
         internal void Log(Action a) { if (scopes > 0 && !undoing) undo.Add(a); }
         internal int BeginScope() { scopes++; return undo.Count; }
@@ -166,15 +152,11 @@ namespace Autodesk.Revit.DB
         protected TransactionBase(Document document) { doc = document; }
 
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-        public bool IsValidObject => true;
 
         protected TransactionStatus Begin()
         {
             if (status == TransactionStatus.Started) throw new InvalidOperationException("It has already been started.");
             mark = doc.BeginScope();
-            doc.openScopes.Add(this);
             return status = TransactionStatus.Started;
         }
 
@@ -182,7 +164,6 @@ namespace Autodesk.Revit.DB
         {
             if (status != TransactionStatus.Started) throw new InvalidOperationException("It has not been started.");
             doc.EndScope(mark, rollBack);
-            doc.openScopes.Remove(this);
             Ended();
             return status = rollBack ? TransactionStatus.RolledBack : TransactionStatus.Committed;
         }
@@ -203,8 +184,6 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document) : base(document) { }
         public Transaction(Document document, string name) : base(document) { this.name = name; }
 
-        public string GetName() => name;
-        public void SetName(string name) => this.name = name;
         public FailureHandlingOptions GetFailureHandlingOptions() => options;
         public void SetFailureHandlingOptions(FailureHandlingOptions options) => this.options = options;
 
@@ -243,10 +222,8 @@ namespace Autodesk.Revit.DB
         string name;
         public TransactionGroup(Document document) : base(document) { }
         public TransactionGroup(Document document, string name) : base(document) { this.name = name; }
-        public string GetName() => name;
         public TransactionStatus Start() => Begin();
         public TransactionStatus Start(string transactionName) { name = transactionName; return Begin(); }
-        public TransactionStatus Commit() => End(false);
         public TransactionStatus Assimilate() => End(false);
     }
 
@@ -263,12 +240,6 @@ namespace Autodesk.Revit.DB
         IFailuresPreprocessor pre;
         public IFailuresPreprocessor GetFailuresPreprocessor() => pre;
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { pre = preprocessor; return this; }
-        public bool GetClearAfterRollback() => ClearAfterRollback;
-        public FailureHandlingOptions SetClearAfterRollback(bool clear) { ClearAfterRollback = clear; return this; }
-        public FailureHandlingOptions SetForcedModalHandling(bool forced) { ForcedModalHandling = forced; return this; }
-        public FailureHandlingOptions SetDelayedMiniWarnings(bool delayed) => this;
-        bool ClearAfterRollback, ForcedModalHandling;
-        public bool GetForcedModalHandling() => ForcedModalHandling;
     }
 
     /// <summary>The stand-in raises no failures: the list of messages is always empty.</summary>
@@ -277,28 +248,18 @@ namespace Autodesk.Revit.DB
         readonly Document doc;
         readonly string name;
         internal FailuresAccessor(Document doc, string name) { this.doc = doc; this.name = name; }
-        public Document GetDocument() => doc;
-        public string GetTransactionName() => name;
         public IList<FailureMessageAccessor> GetFailureMessages() => new List<FailureMessageAccessor>();
-        public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) => new List<FailureMessageAccessor>();
-        public FailureSeverity GetSeverity() => FailureSeverity.None;
         public void DeleteWarning(FailureMessageAccessor failure) { }
-        public void DeleteAllWarnings() { }
-        public void ResolveFailure(FailureMessageAccessor failure) { }
     }
 
     public partial class FailureMessageAccessor
     {
         public FailureSeverity GetSeverity() => FailureSeverity.Warning;
-        public string GetDescriptionText() => "";
-        public ICollection<ElementId> GetFailingElementIds() => new List<ElementId>();
     }
 
     public partial class DocumentSet : APIObject, IEnumerable
     {
         readonly List<Document> items = new List<Document>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public bool Contains(Document d) => items.Contains(d);
         public bool Insert(Document d) { if (items.Contains(d)) return false; items.Add(d); return true; }
         public int Erase(Document d) => items.Remove(d) ? 1 : 0;
@@ -364,8 +325,6 @@ namespace Autodesk.Revit.ApplicationServices
     public partial class Application
     {
         public LanguageType Language { get; set; } = LanguageType.English_USA;
-        public string VersionNumber { get; set; } = "2024";
-        public string VersionName => "Autodesk Revit " + VersionNumber;
         public DocumentSet Documents { get; } = new DocumentSet();
 
         /// <summary>Reads a model file (see ModelFile) into a new Document; an .rfa file gives a family document.</summary>
@@ -379,8 +338,5 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>Stand-in: the application behind it (Revit hides it).</summary>
         public Application Application { get; }
         public ProductType Product { get; set; } = ProductType.Revit;
-        public LanguageType Language => Application.Language;
-        public string VersionNumber => Application.VersionNumber;
-        public string VersionName => Application.VersionName;
     }
 }

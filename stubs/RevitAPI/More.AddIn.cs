@@ -43,7 +43,6 @@ namespace Autodesk.Revit.DB
     public partial class DefinitionGroups : APIObject, IEnumerable<DefinitionGroup>
     {
         internal readonly List<DefinitionGroup> items = new List<DefinitionGroup>();
-        public int Size => items.Count;
         public DefinitionGroup get_Item(string name) => items.FirstOrDefault(g => g.Name == name);
         public IEnumerator<DefinitionGroup> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
@@ -59,8 +58,6 @@ namespace Autodesk.Revit.DB
     public partial class Definitions : APIObject, IEnumerable<Definition>
     {
         internal readonly List<Definition> items = new List<Definition>();
-        public int Size => items.Count;
-        public Definition get_Item(string name) => items.FirstOrDefault(d => d.Name == name);
         public IEnumerator<Definition> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
@@ -78,7 +75,6 @@ namespace Autodesk.Revit.DB
     public partial class CategorySet : APIObject, IEnumerable
     {
         readonly List<Category> items = new List<Category>();
-        public int Size => items.Count;
         public bool Contains(Category category) => items.Any(c => c.Id == category?.Id);
         public bool Insert(Category category) { if (category == null || Contains(category)) return false; items.Add(category); return true; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
@@ -93,7 +89,6 @@ namespace Autodesk.Revit.DB
 
     public partial class InstanceBinding : ElementBinding
     {
-        public InstanceBinding() { }
         public InstanceBinding(CategorySet categories) { Categories = categories; }
     }
 
@@ -106,7 +101,6 @@ namespace Autodesk.Revit.DB
 
         public int Size => map.Count;
         public bool Contains(Definition key) => key != null && map.ContainsKey(key.Name);
-        public Binding get_Item(Definition key) => key != null && map.TryGetValue(key.Name, out var b) ? b : null;
 
         /// <summary>False when the definition is bound already, as in Revit.</summary>
         public bool Insert(Definition key, Binding item)

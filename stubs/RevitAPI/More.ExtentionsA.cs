@@ -55,9 +55,6 @@ namespace Autodesk.Revit.Creation
 
     public partial class Document
     {
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) =>
-            NewFamilyInstance(location, symbol, null, structuralType);
-
         /// <summary>
         /// An instance of the symbol at the location (facing +Y, hand +X) with the symbol's connectors. Revit finds
         /// the room and space it stands in from their geometry; the stand-in knows them by their location point only.

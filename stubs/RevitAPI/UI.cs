@@ -38,7 +38,6 @@ namespace Autodesk.Revit.Exceptions
 {
     public partial class ApplicationException : System.ApplicationException
     {
-        public ApplicationException() { }
         public ApplicationException(string message) : base(message) { }
     }
 
@@ -46,7 +45,6 @@ namespace Autodesk.Revit.Exceptions
     public partial class OperationCanceledException : ApplicationException
     {
         public OperationCanceledException() : base("The user aborted the pick operation.") { }
-        public OperationCanceledException(string message) : base(message) { }
     }
 }
 
@@ -54,7 +52,6 @@ namespace Autodesk.Revit.UI
 {
     public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
     public enum ContextualHelpType { None = 0, Url = 1, ContextId = 2, ChmFile = 3 }
-    public enum RibbonItemType { PushButton = 0, PulldownButton = 1, SplitButton = 2, ToggleButton = 3, RadioButtonGroup = 4, ComboBox = 5, TextBox = 7 }
 
     public partial interface IExternalCommand
     {
@@ -69,11 +66,8 @@ namespace Autodesk.Revit.UI
 
     public partial class ExternalCommandData
     {
-        public ExternalCommandData() { }
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; set; }
-        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
-        public View View => Application?.ActiveUIDocument?.ActiveView;
     }
 
     public partial class UIApplication
@@ -95,8 +89,6 @@ namespace Autodesk.Revit.UI
                 return active;
             }
         }
-
-        public UIDocument OpenAndActivateDocument(string fileName) => active = new UIDocument(Application.OpenDocumentFile(fileName));
     }
 
     public partial class UIDocument
@@ -104,15 +96,11 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document) { Document = document; }
         public Document Document { get; }
         public Selection.Selection Selection => Document.selection ?? (Document.selection = new Selection.Selection(Document));
-        public View ActiveView { get => Document.ActiveView; set => Document.ActiveView = value; }
-        public View ActiveGraphicalView => Document.ActiveView;
         /// <summary>Stand-in: the element types posted for placement, in order.</summary>
         public IList<ElementType> PostedPlacements => Document.postedPlacements;
 
         public void PostRequestForElementTypePlacement(ElementType elementType) => Document.postedPlacements.Add(elementType);
         public void RefreshActiveView() { }
-        public void ShowElements(ElementId elementId) { }
-        public void ShowElements(ICollection<ElementId> elementIds) { }
     }
 
     public partial class ContextualHelp
@@ -124,15 +112,12 @@ namespace Autodesk.Revit.UI
 
     public abstract partial class RibbonItemData
     {
-        ContextualHelp help;
         protected RibbonItemData(string name) { Name = name; }
         public string Name { get; }
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
         /// <summary>An image (ImageSource in Revit; any image object here).</summary>
         public object ToolTipImage { get; set; }
-        public void SetContextualHelp(ContextualHelp contextualHelp) => help = contextualHelp;
-        public ContextualHelp GetContextualHelp() => help;
     }
 
     public abstract partial class ButtonData : RibbonItemData
@@ -165,18 +150,13 @@ namespace Autodesk.Revit.UI
         internal RibbonItem(RibbonItemData data)
         {
             Name = data.Name; ToolTip = data.ToolTip; LongDescription = data.LongDescription; ToolTipImage = data.ToolTipImage;
-            help = data.GetContextualHelp();
         }
         public string Name { get; }
         public string ItemText { get; set; }
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
         public object ToolTipImage { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
-        public abstract RibbonItemType ItemType { get; }
         public void SetContextualHelp(ContextualHelp contextualHelp) => help = contextualHelp;
-        public ContextualHelp GetContextualHelp() => help;
     }
 
     public abstract partial class RibbonButton : RibbonItem
@@ -195,14 +175,12 @@ namespace Autodesk.Revit.UI
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
         public string AvailabilityClassName { get; set; }
-        public override RibbonItemType ItemType => RibbonItemType.PushButton;
     }
 
     public partial class PulldownButton : RibbonButton
     {
         readonly List<PushButton> entries = new List<PushButton>();  // null marks a separator
         internal PulldownButton(PulldownButtonData data) : base(data) { }
-        public override RibbonItemType ItemType => RibbonItemType.PulldownButton;
 
         public PushButton AddPushButton(PushButtonData buttonData)
         {
@@ -222,8 +200,6 @@ namespace Autodesk.Revit.UI
         internal RibbonPanel(string name) { Name = name; Title = name; }
         public string Name { get; set; }
         public string Title { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
 
         public RibbonItem AddItem(RibbonItemData itemData)
         {
@@ -233,10 +209,6 @@ namespace Autodesk.Revit.UI
             items.Add(item);
             return item;
         }
-        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2) => new List<RibbonItem> { AddItem(item1), AddItem(item2) };
-        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) =>
-            new List<RibbonItem> { AddItem(item1), AddItem(item2), AddItem(item3) };
-        public void AddSeparator() => items.Add(null);
         public IList<RibbonItem> GetItems() => items.Where(i => i != null).ToList();
         /// <summary>Stand-in: the items in order, with null for each separator.</summary>
         public IList<RibbonItem> GetItemsWithSeparators() => items.ToList();
@@ -261,8 +233,6 @@ namespace Autodesk.Revit.UI
             tabs.Add(tabName); panels[tabName] = new List<RibbonPanel>();
         }
 
-        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(AddInsTab, panelName);
-
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
         {
             var list = Panels(tabName);
@@ -272,7 +242,6 @@ namespace Autodesk.Revit.UI
             return panel;
         }
 
-        public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(AddInsTab);
         public List<RibbonPanel> GetRibbonPanels(string tabName) => Panels(tabName).ToList();
 
         List<RibbonPanel> Panels(string tabName) =>
@@ -303,24 +272,10 @@ namespace Autodesk.Revit.UI.Selection
         public ICollection<ElementId> GetElementIds() => ids.ToList();
         public void SetElementIds(ICollection<ElementId> elementIds) => ids = elementIds.ToList();
 
-        public Reference PickObject(ObjectType objectType) => PickObject(objectType, null, null);
-        public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType, null, statusPrompt);
-        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter) => PickObject(objectType, selectionFilter, null);
         public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
         {
             var r = Next(selectionFilter);
             return r ?? throw new Exceptions.OperationCanceledException();
-        }
-
-        public IList<Reference> PickObjects(ObjectType objectType) => PickObjects(objectType, null, null);
-        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
-        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType, selectionFilter, null);
-        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
-        {
-            if (Picks.Count == 0) throw new Exceptions.OperationCanceledException();
-            var list = new List<Reference>();
-            for (Reference r; (r = Next(selectionFilter)) != null;) list.Add(r);
-            return list;
         }
 
         // The next queued pick that the filter allows (the user cannot pick the others).

@@ -10,8 +10,6 @@ namespace JalmeNia.BimCore.Filtering.ParameterFilters
     {
         string Name { get; }
 
-        TParameter Parameter { get; }
-
         IFilter<TElement> WithValue(TValue value);
     }
 }
