@@ -66,9 +66,9 @@ static class Program
             foreach (RibbonPanel panel in application.GetRibbonPanels(tab))
             {
                 Console.WriteLine("Tab \"" + tab + "\", panel \"" + panel.Title + "\"");
-                foreach (RibbonItem item in panel.GetItemsWithSeparators())
+                foreach (RibbonItem item in panel.GetItems())
                 {
-                    Console.WriteLine(item == null ? "  ---" : "  [" + item.ItemText + "]");
+                    Console.WriteLine("  [" + item.ItemText + "]");
                     foreach (PushButton button in (item as PulldownButton)?.GetItemsWithSeparators() ?? new PushButton[0])
                     {
                         Console.WriteLine(button == null ? "    ---" : "    " + button.ItemText + "  (" + button.ClassName + ")");

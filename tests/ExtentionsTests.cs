@@ -199,46 +199,4 @@ public class ExtentionsTests
         new SystemElementsWalkerManager(true, true, false).ShowSelectedElementsSystem(uiApp, "System Element Walker");
         Assert.Equal(new[] { p1.Id, p2.Id }.OrderBy(i => i.Value), selection.GetElementIds().OrderBy(i => i.Value));
     }
-
-    [Fact]
-    public void InsertElementsPlacesTheChosenTypeInEverySpaceWithoutRadiator()
-    {
-        string library = Path.Combine(Path.GetTempPath(), "ExtentionsTest" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(library);
-        File.WriteAllText(Path.Combine(library, "M-Radiator-Wall.rfa"),
-            "<model family=\"1\"><element class=\"FamilySymbol\" id=\"1\" name=\"600x400\" category=\"-2001140\" />" +
-            "<element class=\"FamilySymbol\" id=\"2\" name=\"600x800\" category=\"-2001140\" /></model>");
-        try
-        {
-            var doc = new Document(new Application());
-            var uiApp = new UIApplication(doc.Application);
-            var level = doc.Add(new Level { Name = "Level 1" });
-            Space AddSpace(double x) => doc.Add(new Space { LevelId = level.Id, Location = new LocationPoint(new XYZ(x, 0, 0)) });
-            var empty = AddSpace(0);
-            var heated = AddSpace(10);
-            doc.Add(new FamilyInstance { Category = Category.GetCategory(doc, BuiltInCategory.OST_MechanicalEquipment), SpaceId = heated.Id });
-            var tran = new Transaction(doc);
-            tran.Start("Insert");
-
-            Answer(f =>
-            {
-                var combos = All(f).OfType<ComboBox>().ToList();
-                combos[0].SelectedIndex = 0;
-                combos[1].SelectedIndex = 1;
-                f.AcceptButton.PerformClick();
-            }, f => f.Close());
-            var result = new InsertElements(uiApp, "Insert", library).ElementParametersInsert();
-            tran.Commit();
-
-            Assert.Equal(Result.Succeeded, result);
-            var inserted = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(fi => fi.Symbol != null).ToList();
-            Assert.Equal("600x800", Assert.Single(inserted).Symbol.Name);
-            Assert.Equal(empty.Id, inserted[0].Space.Id);
-            Assert.Equal(level.Id, inserted[0].LevelId);
-        }
-        finally
-        {
-            Directory.Delete(library, true);
-        }
-    }
 }

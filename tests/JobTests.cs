@@ -122,10 +122,12 @@ public class JobTests
     public void ModifyElementsWritesTheRadiatorParametersBack()
     {
         var h = new Host();
+        bool elementColumnShown = true;
         using (new Dialogs()
             .On<ModifyElements>(f =>
             {
                 DataGridView grid = Dialogs.All<DataGridView>(f).First();
+                elementColumnShown = grid.Columns[GlobalRadiatorParameters.AGAElementHid_ParameterName].Visible;
                 grid.SelectAll();
                 grid.ContextMenuStrip.Items.Find("menuItemRadiatorParameters", true)[0].PerformClick();
             })
@@ -138,6 +140,7 @@ public class JobTests
         {
             h.Runner.ModifyElements();
         }
+        Assert.False(elementColumnShown);
         Assert.Equal("75;65;20", h[Type1000].LookupParameter("TemperatureValues").AsString());
         // Factor = ((ts − tr) / ln((ts − troom) / (tr − troom)) / FactorFSL) ^ n, the flow from FSL · length · factor.
         double factor = Math.Pow(10 / Math.Log(55.0 / 45) / 49.83, 1.33);

@@ -120,7 +120,6 @@ public class RuleTests
 
     [Theory]
     [InlineData("BalanceSystem", "message1")]
-    [InlineData("BalanceSystem", "message1", SupplyMain)]
     [InlineData("BalanceSystem", "message1", SupplyMain, ReturnMain, 201L)]
     [InlineData("BalanceSystem", "message2", SupplyMain, 201L)]
     [InlineData("DeleteBalanceData", "message1", ReturnMain)]

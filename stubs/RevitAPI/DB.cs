@@ -125,7 +125,6 @@ namespace Autodesk.Revit.DB
     {
         public FormatOptions(ForgeTypeId unitTypeId) { unit = unitTypeId; }
         ForgeTypeId unit;
-        public bool UseDefault { get; set; }
         public ForgeTypeId GetUnitTypeId() => unit;
     }
 
@@ -137,7 +136,7 @@ namespace Autodesk.Revit.DB
         internal readonly Dictionary<ForgeTypeId, ForgeTypeId> set = new Dictionary<ForgeTypeId, ForgeTypeId>();
 
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) =>
-            new FormatOptions(set.TryGetValue(specTypeId, out var u) ? u : DefaultUnit(specTypeId, system)) { UseDefault = !set.ContainsKey(specTypeId) };
+            new FormatOptions(set.TryGetValue(specTypeId, out var u) ? u : DefaultUnit(specTypeId, system));
         public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions options) => set[specTypeId] = options.GetUnitTypeId();
 
         internal static ForgeTypeId DefaultUnit(ForgeTypeId spec, DisplayUnit system)

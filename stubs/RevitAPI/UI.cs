@@ -105,19 +105,13 @@ namespace Autodesk.Revit.UI
 
     public partial class ContextualHelp
     {
-        public ContextualHelp(ContextualHelpType helpType, string helpPath) { HelpType = helpType; HelpPath = helpPath; }
-        public ContextualHelpType HelpType { get; set; }
-        public string HelpPath { get; set; }
+        public ContextualHelp(ContextualHelpType helpType, string helpPath) { }
     }
 
     public abstract partial class RibbonItemData
     {
         protected RibbonItemData(string name) { Name = name; }
         public string Name { get; }
-        public string ToolTip { get; set; }
-        public string LongDescription { get; set; }
-        /// <summary>An image (ImageSource in Revit; any image object here).</summary>
-        public object ToolTipImage { get; set; }
     }
 
     public abstract partial class ButtonData : RibbonItemData
@@ -136,7 +130,6 @@ namespace Autodesk.Revit.UI
         }
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
-        public string AvailabilityClassName { get; set; }
     }
 
     public partial class PulldownButtonData : ButtonData
@@ -146,17 +139,13 @@ namespace Autodesk.Revit.UI
 
     public abstract partial class RibbonItem
     {
-        ContextualHelp help;
         internal RibbonItem(RibbonItemData data)
         {
-            Name = data.Name; ToolTip = data.ToolTip; LongDescription = data.LongDescription; ToolTipImage = data.ToolTipImage;
+            Name = data.Name;
         }
         public string Name { get; }
         public string ItemText { get; set; }
-        public string ToolTip { get; set; }
-        public string LongDescription { get; set; }
-        public object ToolTipImage { get; set; }
-        public void SetContextualHelp(ContextualHelp contextualHelp) => help = contextualHelp;
+        public void SetContextualHelp(ContextualHelp contextualHelp) { }
     }
 
     public abstract partial class RibbonButton : RibbonItem
@@ -170,11 +159,10 @@ namespace Autodesk.Revit.UI
     {
         internal PushButton(PushButtonData data) : base(data)
         {
-            AssemblyName = data.AssemblyName; ClassName = data.ClassName; AvailabilityClassName = data.AvailabilityClassName;
+            AssemblyName = data.AssemblyName; ClassName = data.ClassName;
         }
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
-        public string AvailabilityClassName { get; set; }
     }
 
     public partial class PulldownButton : RibbonButton
@@ -196,7 +184,7 @@ namespace Autodesk.Revit.UI
 
     public partial class RibbonPanel
     {
-        readonly List<RibbonItem> items = new List<RibbonItem>();  // null marks a separator
+        readonly List<RibbonItem> items = new List<RibbonItem>();
         internal RibbonPanel(string name) { Name = name; Title = name; }
         public string Name { get; set; }
         public string Title { get; set; }
@@ -209,9 +197,7 @@ namespace Autodesk.Revit.UI
             items.Add(item);
             return item;
         }
-        public IList<RibbonItem> GetItems() => items.Where(i => i != null).ToList();
-        /// <summary>Stand-in: the items in order, with null for each separator.</summary>
-        public IList<RibbonItem> GetItemsWithSeparators() => items.ToList();
+        public IList<RibbonItem> GetItems() => items.ToList();
     }
 
     /// <summary>Keeps the tabs and panels that the add-in creates, so the host can list them.</summary>

@@ -8,7 +8,7 @@ namespace Ac.Gui
         /// <summary>
         /// Opens an address; by default with the system's opener (its default browser).
         /// </summary>
-        public static Action<string> Launcher = url => Process.Start(url);
+        internal static Action<string> Launcher = url => Process.Start(url);
 
         public static void OpenLink(string url)
         {

@@ -11,11 +11,9 @@ namespace Ac.Revit.Menu
     {
         public Panel(string id, string name)
         {
-            Id = id;
             Name = name;
         }
 
-        public string Id { get; }
         public string Name { get; }
         public List<DropDownButton> Items { get; } = new List<DropDownButton>();
     }

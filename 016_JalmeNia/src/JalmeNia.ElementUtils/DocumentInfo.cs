@@ -9,12 +9,10 @@ namespace JalmeNia.ElementUtils
     /// </summary>
     public class LinkedDocumentsInformation
     {
-        public Document HostDocument { get; }
         public List<Document> LinkedDocuments { get; }
 
         public LinkedDocumentsInformation(Document hostDocument, List<Document> linkedDocuments)
         {
-            HostDocument = hostDocument;
             LinkedDocuments = linkedDocuments;
         }
     }

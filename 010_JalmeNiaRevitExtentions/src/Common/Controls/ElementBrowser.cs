@@ -39,7 +39,7 @@ namespace JalmeNia.Revit.Extentions.Common.Controls
             bidBrowser.GenericButton.Visible = true;
             bidBrowser.GenericButton.Click += GenericButton_Click;
             var grid = bidBrowser.DataGridView;
-            grid.DataSourceChanged += (s, e) => SetColumnsVisibility();
+            grid.DataBindingComplete += (s, e) => SetColumnsVisibility();
             grid.CellBeginEdit += (s, e) => e.Cancel = !IsEditable(e.RowIndex, e.ColumnIndex);
             grid.CellFormatting += DataGridView_CellFormatting;
             grid.CellValueChanged += DataGridView_CellValueChanged;
