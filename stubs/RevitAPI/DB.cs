@@ -461,7 +461,9 @@ namespace Autodesk.Revit.DB
             string p = LinkPath.Replace('\\', '/');
             if (!System.IO.Path.IsPathRooted(p) && dir != "") p = System.IO.Path.Combine(dir, p);
             if (!System.IO.File.Exists(p)) return null;
-            link = ModelFile.Read(Document.Application, p);
+            // One document per linked file, whatever the number of its instances, as in Revit.
+            link = Document.Application?.Documents.Cast<Document>().FirstOrDefault(d => d.IsLinked && d.PathName == p)
+                ?? ModelFile.Read(Document.Application, p);
             link.IsLinked = true;
             return link;
         }

@@ -213,7 +213,7 @@ namespace Autodesk.Revit.DB
     public partial class SubTransaction : TransactionBase
     {
         public SubTransaction(Document document) : base(document) { }
-        public TransactionStatus Start() => Begin();
+        public TransactionStatus Start() => doc.openTransaction == null ? throw new InvalidOperationException("A sub-transaction can only be started inside an open transaction.") : Begin();
         public TransactionStatus Commit() => End(false);
     }
 
