@@ -2,6 +2,7 @@
 // Usage: RHeatingHost <model file> <output model file> [command class ...]
 using System;
 using System.Linq;
+using Ac.AppApi.Controllers.Interfaces;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -26,6 +27,8 @@ static class Program
         PrintRibbon(controlled);
 
         var uiApplication = new UIApplication(application);
+        // The maker's docked-menu host loads the add-in's docked menu creators as well.
+        PrintDocableMenus(uiApplication);
         foreach (string name in args.Skip(2))
         {
             Type type = typeof(StartUp).Assembly.GetType("JalmeNia.Revit.RHeating.Commands." + name) ?? typeof(StartUp).Assembly.GetType(name);
@@ -73,6 +76,22 @@ static class Program
                     {
                         Console.WriteLine(button == null ? "    ---" : "    " + button.ItemText + "  (" + button.ClassName + ")");
                     }
+                }
+            }
+        }
+    }
+
+    static void PrintDocableMenus(UIApplication uiApplication)
+    {
+        foreach (Type type in typeof(StartUp).Assembly.GetExportedTypes().Where(t => !t.IsAbstract && typeof(IDocableMenuCreator).IsAssignableFrom(t)))
+        {
+            Console.WriteLine("Docked menu \"" + type.FullName + "\"");
+            foreach (var group in ((IDocableMenuCreator)Activator.CreateInstance(type)).CreateDocableAplicationMenus(uiApplication).MenuGroups)
+            {
+                Console.WriteLine("  [" + group.Definition.Text + "]");
+                foreach (var item in group.MenuItems)
+                {
+                    Console.WriteLine("    " + item.Text + "  (" + item.ClassName + ")");
                 }
             }
         }
