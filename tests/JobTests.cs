@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using JalmeNia.ElementExtentions;
 using JalmeNia.Revit.RHeating;
 using JalmeNia.Revit.RHeating.Applications;
 using JalmeNia.Revit.RHeating.Balance;
@@ -51,6 +52,12 @@ public class JobTests
         File.Delete(saved);
         File.Delete(Path.ChangeExtension(saved, ".rfa"));
         string library = Path.Combine(CurrentComponent.ProgramDataFolder, "Metric Library");
+        // A catalogue of another type: fewer columns.
+        string other = Path.Combine(Path.GetTempPath(), "RHeatingOtherCatalogue.txt");
+        File.WriteAllLines(other, new[] { ",OmniClass Title##OTHER##,Length##LENGTH##MILLIMETERS", "P11 600x400,Radiator,400" });
+        DataGridViewRow Row(Form f, string type) =>
+            Dialogs.All<DataGridView>(f).First().Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Type"].Value == type);
+        double reopenedPower = 0;
         using (new Dialogs()
             .On<FamilyDataForm>(f =>
             {
@@ -58,11 +65,16 @@ public class JobTests
                 Menu(f, "menuItemOpen").PerformClick();
             })
             .On(f => f.Text == "Open", f => FileDialog(f, Path.Combine(library, "M-Radiator-Wall.txt"), "Open"))
+            .On(f => f is FamilyDataForm, f => Menu(f, "menuItemAdd").PerformClick())
+            .On(f => f.Text == "Open", f => FileDialog(f, other, "Open"))
+            .Message("messageNotSameType")
             .On(f => f is FamilyDataForm, f =>
             {
+                Row(f, "P22 600x400").Cells["Length"].Value = 500.0;   // typed into the grid: the row is recalculated
+                Row(f, "P22 600x400").Cells["Type"].Value = "P22 600x400, white";
                 DataGridView grid = Dialogs.All<DataGridView>(f).First();
                 grid.ClearSelection();
-                grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Type"].Value == "P22 600x600").Cells["Type"].Selected = true;
+                Row(f, "P22 600x600").Cells["Type"].Selected = true;
                 grid.ContextMenuStrip.Items.Find("menuItemRadiatorParameters", true)[0].PerformClick();
             })
             .On<RadiatorParametersForm>(f =>
@@ -72,10 +84,17 @@ public class JobTests
             })
             .On(f => f is FamilyDataForm, f => Menu(f, "menuItemSave").PerformClick())
             .On(f => f.Text == "Save As" || f.Text == "Save", f => FileDialog(f, saved, "Save"))
-            .On(f => f is FamilyDataForm, f => Dialogs.Click(f, "buttonCancel")))
+            .On(f => f is FamilyDataForm, f => Menu(f, "menuItemOpen").PerformClick())
+            .On(f => f.Text == "Open", f => FileDialog(f, saved, "Open"))
+            .On(f => f is FamilyDataForm, f =>
+            {
+                reopenedPower = (double)Row(f, "P22 600x400, white").Cells["PowerCalculated"].Value;
+                Dialogs.Click(f, "buttonCancel");
+            }))
         {
             h.Runner.FamilyData();
         }
+        Assert.Equal(676.72, reopenedPower);   // 1696 W/m · 0.5 m · 0.798024
         string[] line = File.ReadAllLines(saved).First(l => l.StartsWith("P22 600x600,")).Split(',');
         string[] header = File.ReadAllLines(saved)[0].Split(',').Select(c => c.Split('#')[0]).ToArray();
         string Cell(string name) => line[Array.IndexOf(header, name)];
@@ -237,9 +256,10 @@ public class JobTests
     public void DeleteBalanceDataClearsWhatBalancingWrote()
     {
         var h = new Host().Select(SupplyMain, ReturnMain);
+        string[] drops = { "PressureDropB", "SupplyLinePressureDrop", "ReturnLinePressureDrop", "SupplyAndReturnLinePressureDrop", "TotalPressureDrop" };
         foreach (long r in new[] { R1, R2 })
         {
-            h[r].LookupParameter("PressureDropB").Set(300 * Host.Ft);
+            foreach (string drop in drops) h[r].LookupParameter(drop).Set(300 * Host.Ft);
             h[r].LookupParameter("kvValue").Set(0.5);
             h[r].LookupParameter("Balanced").Set(1);
         }
@@ -249,7 +269,7 @@ public class JobTests
         }
         foreach (long r in new[] { R1, R2 })
         {
-            Assert.Equal(0, h.Value(r, "PressureDropB"));
+            foreach (string drop in drops) Assert.Equal(0, h.Value(r, drop));
             Assert.Equal(0, h.Value(r, "kvValue"));
             Assert.Equal(0, h.Value(r, "Balanced"));
         }
@@ -261,6 +281,8 @@ public class JobTests
         var h = new Host();
         h[R1].LookupParameter("Flow").Set(0.0);
         h[R2].LookupParameter("FactorTC").Set(0.0);
+        h[Type600].LookupParameter("kv").Set(0.0);   // R2's type rated by its resistance coefficient
+        h[Type600].LookupParameter("KCoefficient").Set(5.0);
         using (new Dialogs().Message("messageParameterUpdated"))
         {
             h.Runner.RefreshRadiatorParameters();
@@ -269,6 +291,9 @@ public class JobTests
         Assert.Equal(0.798024, h.Value(R1, "FactorTC"), 6);
         Assert.Equal(1696 * 0.798024 / (1.163 * 15) / 3600, h.Value(R1, "Flow") * 28.316846592, 9);
         Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
+        // As the catalogue's formula: (Q/1000)² · K / 2 · 0.98 / (π·DN²/4)² · 1000 / 9.8, Q in l/s, DN 15 mm.
+        double q = h.Value(R2, "Flow") * 28.316846592;
+        Assert.Equal(Math.Pow(q / 1000, 2) * 5 / 2 * 0.98 / Math.Pow(3.14 * 0.015 * 0.015 / 4, 2) * 1000 / 9.8, h.Value(R2, "PressureDropR"), 6);
     }
 
     [Fact]
@@ -316,7 +341,11 @@ public class JobTests
         using (new Dialogs().On<BalancingForm>(f =>
         {
             title = f.Text;
-            nodes = Count(Dialogs.Find<TreeView>(f, "treeViewIn").Nodes);
+            TreeView tree = Dialogs.Find<TreeView>(f, "treeViewIn");
+            nodes = Count(tree.Nodes);
+            DataGridView grid = Dialogs.Find<DataGridView>(f, "dataGridView");
+            grid.Rows.Cast<DataGridViewRow>().First(r => ((ElementInfoCS)r.Cells[GlobalRadiatorParameters.AGAElementHid_ParameterName].Value).Element.Id.Value == R1)
+                .Cells["Mark"].Value = DBNull.Value;   // the user clears R1's mark
             Dialogs.Click(f, "buttonOK");
         }))
         {
@@ -324,6 +353,7 @@ public class JobTests
         }
         Assert.Equal("Hydronic Supply", title);
         Assert.Equal(10, nodes);   // main, tee, 2 branch pipes, elbow, riser, 2 valves, 2 radiators
+        Assert.Equal("", h[R1].LookupParameter("Mark").AsString());
     }
 
     static int Count(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Sum(n => 1 + Count(n.Nodes));

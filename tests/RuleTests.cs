@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
@@ -15,25 +17,36 @@ using static JobTests;
 public class RuleTests
 {
     // The circuits of the sample in Pa (radiator + supply line + return line), fitting losses ζ·v²/2·ρ included:
-    // R1 803.31 + 421.495 + 466.48 = 1691.285, R2 289.19 + 352.74625 + 404.71875 = 1046.655.
+    // R1 803.31 + 421.495 + 466.48 = 1691.285, R2 289.19 + 351.05625 + 404.71875 = 1044.965.
     [Theory]
-    [InlineData(null, 0, 644.63)]
-    [InlineData(2000.0, 1066.18, 0)]   // R2's radiator made the larger resistance: 2000 + 352.74625 + 404.71875
-    public void BalancingThrottlesEveryCircuitToTheLargestResistance(double? r2RadiatorDrop, double r1Throttle, double r2Throttle)
+    [InlineData(null, "", 0, 646.32)]
+    [InlineData(2000.0, "", 1064.49, 0)]   // R2's radiator made the larger resistance: 2000 + 351.05625 + 404.71875
+    [InlineData(null, "R1 still marked balanced", 0, 646.32)]
+    [InlineData(null, "R1's branch pipe with no flow direction", 0, 646.32)]
+    [InlineData(null, "R1 without PressureDropB", 0, 0)]   // R1 then counts its own 803.31 Pa only
+    public void BalancingThrottlesEveryCircuitToTheLargestResistance(double? r2RadiatorDrop, string before, double r1Throttle, double r2Throttle)
     {
         var h = new Host();
         if (r2RadiatorDrop != null) h[Type600].LookupParameter("Pressure Drop").Set(r2RadiatorDrop.Value * Host.Ft);
+        if (before == "R1 still marked balanced") h[R1].LookupParameter("Balanced").Set(1);
+        if (before == "R1's branch pipe with no flow direction") h[201].LookupParameter("Flow Direction").Set("");
+        if (before == "R1 without PressureDropB")
+        {
+            // The stand-in has no call that takes a parameter off an element.
+            var parameters = (List<Parameter>)typeof(Element).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(h[R1]);
+            parameters.Remove(h[R1].LookupParameter("PressureDropB"));
+        }
         var balancer = new Balancer();
         balancer.BuildBalancingTrees(h[SupplyMain], h[ReturnMain]);
         balancer.BalanceSystem();
-        Assert.Equal(r1Throttle, h.Value(R1, "PressureDropB"), 6);
+        Assert.Equal(r1Throttle, (h[R1].LookupParameter("PressureDropB")?.AsDouble() ?? 0) / Host.Ft, 6);
         Assert.Equal(r2Throttle, h.Value(R2, "PressureDropB"), 6);
         Assert.Equal(1, h.Value(R1, "Balanced"));
         Assert.Equal(1, h.Value(R2, "Balanced"));
     }
 
     // ζ of a fitting by its part type, its connectors (In count, straight 0 or branch 157 at the in and out connector)
-    // and whether it has the Nominal Diameter / Center Radius parameters (elbows: DN/R·10 banded).
+    // and whether it has the Nominal Diameter / Center Radius parameters (elbows: R/DN·10 banded).
     [Theory]
     [InlineData("Tee", 22.5, 1, false, true, 1.9)]
     [InlineData("Tee", 22.5, 2, true, false, 0.4)]
@@ -44,10 +57,10 @@ public class RuleTests
     [InlineData("Tee", null, 2, false, false, 0.6)]
     [InlineData("Tee", null, 2, false, true, 3)]
     [InlineData("Tee", null, 1, true, false, 1.5)]
-    [InlineData("Elbow", 22.5, 1, false, false, 1)]     // 15/22.5 → 6
-    [InlineData("Elbow", 20.0, 1, false, false, 0.35)]    // 7: both first bands, the later wins
-    [InlineData("Elbow", 7.5, 1, false, false, 0.2)]    // 20
-    [InlineData("Elbow", 5.0, 1, false, false, 0.15)]     // 30
+    [InlineData("Elbow", 7.5, 1, false, false, 1)]      // 7.5/15 → 5: a tight bend loses most
+    [InlineData("Elbow", 11.25, 1, false, false, 0.35)] // 7: both first bands, the later wins
+    [InlineData("Elbow", 24.0, 1, false, false, 0.2)]   // 16
+    [InlineData("Elbow", 45.0, 1, false, false, 0.15)]  // 30
     [InlineData("Elbow", null, 1, false, false, 0.7)]
     [InlineData("Union", 22.5, 1, false, false, 0)]
     public void FittingLossesFollowThePartType(string part, double? centerRadiusMm, int ins, bool branchIn, bool branchOut, double zeta)

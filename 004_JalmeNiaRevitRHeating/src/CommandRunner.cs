@@ -972,6 +972,7 @@ namespace JalmeNia.Revit.RHeating
 
             Transaction tran = new Transaction(_uiApp.ActiveUIDocument.Document);
             tran.Start(Ac.Mui.Localization.GetString("commandAddPipes2BottomConnectors"));
+            int pipesBefore = addedPipes.Count;
 
             try
             {
@@ -984,6 +985,8 @@ namespace JalmeNia.Revit.RHeating
             catch (Exception)
             {
                 tran.RollBack();
+                // The rolled-back pipes are no longer in the document, so they are not counted.
+                addedPipes.RemoveRange(pipesBefore, addedPipes.Count - pipesBefore);
             }
         }
         
@@ -1469,7 +1472,7 @@ namespace JalmeNia.Revit.RHeating
             // list.
             p.AddKeyValue("1", "1");
             p.AddKeyValue("2", "2 (more 0.75)");
-            p.AddKeyValue("2", "5 (more 0.65)");
+            p.AddKeyValue("5", "5 (more 0.65)");
             p.AddKeyValue("3", "3 (0.75 to 1.0)");
             p.AddKeyValue("4", "4 (0.65 to 1.0)");
             p.ValueString = RadiatorParameters.LayoutValue;
@@ -2172,10 +2175,9 @@ namespace JalmeNia.Revit.RHeating
                 rp.LinkedDocumentInformationData = LinkedDocumentInformationData;
                 rp.InsertedRadiatorDataPersistenceData = InsertedRadiatorDataPersistence2.Init(_uiApp.ActiveUIDocument.Document, LinkedDocumentInformationData, false);
 
-                // Returning here leaves tran started. The Transaction object is not committed or
-                // rolled back on this path.
                 if (rp.InsertedRadiatorDataPersistenceData == null)
                 {
+                    tran.RollBack();
                     return Result.Failed;
                 }
 
@@ -2234,6 +2236,10 @@ namespace JalmeNia.Revit.RHeating
             }
             catch
             {
+                if (tran.GetStatus() == TransactionStatus.Started)
+                {
+                    tran.RollBack();
+                }
             }
 
             return Result.Failed;

@@ -149,8 +149,8 @@ public class Balancer
 	/// <summary>
 	/// Lowers every member of one set by the smallest PressureDropB in it and moves that amount
 	/// onto the shared parent, so at least one member ends at zero. Example: members at 300 and 500
-	/// become 0 and 200, and the parent takes 300. Requires a non-empty set, and every member and
-	/// the parent must carry the PressureDropB parameter.
+	/// become 0 and 200, and the parent takes 300. Requires a non-empty set; a member or parent
+	/// without the PressureDropB parameter gets no value written.
 	/// </summary>
 	private void BalanceSet(List<TreeElement> set)
 	{
@@ -171,13 +171,19 @@ public class Balancer
 
 			p1= te1.Element.GetParameter(GlobalRadiatorParameters.PressureDropB_ParameterName);
 			te1.PressureDropB-= fMax;
-			p1.Set(te1.PressureDropB);
+			if (p1!=null)
+			{
+				p1.Set(te1.PressureDropB);
+			}
 			te1.Optimized= true;
 		}
 		pb= commonNode.Element.GetParameter(GlobalRadiatorParameters.PressureDropB_ParameterName);
 		commonNode.Balanced= true;
 		commonNode.PressureDropB= fMax;
-		pb.Set(fMax);
+		if (pb!=null)
+		{
+			pb.Set(fMax);
+		}
 	}
 
 	public TreeElement BuildLineTree(Element eSystem,TreeWalkDirection.Direction direction)
@@ -285,13 +291,17 @@ public class Balancer
 		bool ret;
 
 		ret= true;
+		// The level is done once every child is balanced; a child already balanced is not walked
+		// again, and its unbalanced siblings still are.
+		if (tree.Childs.TrueForAll(te1 => te1.Balanced))
+		{
+			return true;
+		}
 		foreach (TreeElement te1 in tree.Childs)
 		{
-			// A child that is already balanced ends this whole level as done, and any remaining
-			// siblings are skipped.
 			if (te1.Balanced)
 			{
-				return true;
+				continue;
 			}
 			ret&= BalanceSystem(te1,direction);
 		}
@@ -346,9 +356,11 @@ public class Balancer
 			p= te.Element.GetParameter(GlobalRadiatorParameters.PressureDropB_ParameterName);
 			gsr= GetSectionPressureDrop(te,direction);
 			fpressudr= te.PressureDrop+te.TotalLineDrop+gsr.sectionDrop;
-			// Assumes every child kept after BuildBalancingTree carries PressureDropB; a child
-			// without it makes Set fail on null.
-			p.Set(fMaxPressureDrop-fpressudr);
+			// A leaf without PressureDropB, which BuildBalancingTree keeps, gets no value written.
+			if (p!=null)
+			{
+				p.Set(fMaxPressureDrop-fpressudr);
+			}
 			te.PressureDropB= fMaxPressureDrop-fpressudr;
 			te.Balanced= true;
 			SetLeavesBalanced(te);
@@ -565,7 +577,7 @@ public class Balancer
 		// Unlike BuildTree, this assumes the flow-direction parameter exists on every element
 		// reached.
 		s1= p1.AsString();
-		if ((s1!=null)&&(s1.IndexOf(direction.GetDirection())<0))
+		if ((!string.IsNullOrEmpty(s1))&&(s1.IndexOf(direction.GetDirection())<0))
 		{
 			return false;
 		}
@@ -751,10 +763,10 @@ public class Balancer
 					{
 						int dProportion;
 
-						// The value truncates to an int, so a ratio of 0.79 gives 7 and falls in
-						// the first band. The value 7 matches both the first and the second test,
-						// and the later 0.35 wins.
-						dProportion= (int)(p2.AsDouble()/p1.AsDouble()*10.0);
+						// The bend radius over the diameter, truncated to an int: a ratio of 0.79
+						// gives 7 and falls in the first band. The value 7 matches both the first
+						// and the second test, and the later 0.35 wins.
+						dProportion= (int)(p1.AsDouble()/p2.AsDouble()*10.0);
 						if (dProportion<=7)
 						{
 							dLoss= 1;

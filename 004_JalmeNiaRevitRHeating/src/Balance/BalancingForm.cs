@@ -91,7 +91,8 @@ namespace JalmeNia.Revit.RHeating.Balance
             var element = eInfo.Element;
             string colName = dataGridView.Columns[e.ColumnIndex].Name;
             var p = ParameterUtilsAc.GetParameter(element, colName);
-            if (p == null)
+            // A cleared cell holds DBNull: a text parameter is emptied, a number keeps its value.
+            if (p == null || (row.Cells[e.ColumnIndex].Value is DBNull && p.StorageType != StorageType.String))
                 return;
 
             switch (p.StorageType)
@@ -112,7 +113,7 @@ namespace JalmeNia.Revit.RHeating.Balance
                         p.Set((int)row.Cells[e.ColumnIndex].Value);
                     break;
                 case StorageType.String:
-                    p.Set((string)row.Cells[e.ColumnIndex].Value);
+                    p.Set(Convert.ToString(row.Cells[e.ColumnIndex].Value));
                     break;
                 // Other storage types are not written back.
                 default:
@@ -193,10 +194,9 @@ namespace JalmeNia.Revit.RHeating.Balance
             treeViewIn.SelectedNode = node;
 
             // This is attached after the first table is bound, so opening the form does not clear
-            // the Revit selection.
+            // the Revit selection. ShowTmpTable has attached the width handler once the first
+            // table's widths were set.
             dataGridView.SelectionChanged += dataGridView_SelectionChanged;
-
-            dataGridView.ColumnWidthChanged += dataGridView_ColumnWidthChanged;
         }
 
         void dataGridView_ColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)

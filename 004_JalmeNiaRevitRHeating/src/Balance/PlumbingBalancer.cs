@@ -158,8 +158,8 @@ namespace JalmeNia.Revit.RHeating.Balance
         /// <summary>
         /// Takes the smallest PressureDropB in the set off every member and puts it on the parent.
         /// Example: members at 3, 5 and 8 kPa become 0, 2 and 5, and the parent gets 3. The set
-        /// must not be empty and all members must share a parent; each member and the parent must
-        /// have the parameter, or Set throws.
+        /// must not be empty and all members must share a parent; a member or parent without the
+        /// parameter gets no value written.
         /// </summary>
         void BalanceSet(List<PlumbingTreeElement> set)
         {
@@ -179,14 +179,14 @@ namespace JalmeNia.Revit.RHeating.Balance
             {
                 Parameter param = ParameterUtilsAc.GetParameter(element.Element, GlobalRadiatorParameters.PressureDropB_ParameterName);
                 element.PressureDropB -= minPreasureDrop;
-                param.Set(element.PressureDropB);
+                param?.Set(element.PressureDropB);
                 element.Optimized = true;
             }
 
             Parameter parentParam = ParameterUtilsAc.GetParameter(parent.Element, GlobalRadiatorParameters.PressureDropB_ParameterName);
             parent.Balanced = true;
             parent.PressureDropB = minPreasureDrop;
-            parentParam.Set(minPreasureDrop);
+            parentParam?.Set(minPreasureDrop);
 
         }
 
@@ -310,13 +310,17 @@ namespace JalmeNia.Revit.RHeating.Balance
         bool BalanceSystem(PlumbingTreeElement tree, TreeWalkDirection direction)
         {
             bool childsBalanced = true;
+            // The node is done once every child is balanced; a child already balanced is not
+            // walked again, and its unbalanced siblings still are.
+            if (tree.Childs.TrueForAll(e => e.Balanced))
+            {
+                return true;
+            }
             foreach (PlumbingTreeElement e in tree.Childs)
             {
                 if (e.Balanced)
                 {
-                    // When the first child already balanced is found, the whole node counts as
-                    // done and any siblings after it are skipped.
-                    return true;
+                    continue;
                 }
                 childsBalanced &= BalanceSystem(e, direction);
             }
@@ -364,9 +368,9 @@ namespace JalmeNia.Revit.RHeating.Balance
             {
                 res = GetSectionPressureDrop(e, direction);
                 double tpDrop = e.PressureDrop + e.TotalLineDrop + res.sectionDrop;
-                // Throws when a child has no balancing parameter; BuildBalancingTree should have
-                // removed such elements from branching points.
-                ParameterUtilsAc.GetParameter(e.Element, GlobalRadiatorParameters.PressureDropB_ParameterName).Set(maxPreasureDrop - tpDrop);
+                // A leaf without a balancing parameter, which BuildBalancingTree keeps, gets no
+                // value written.
+                ParameterUtilsAc.GetParameter(e.Element, GlobalRadiatorParameters.PressureDropB_ParameterName)?.Set(maxPreasureDrop - tpDrop);
                 e.PressureDropB = maxPreasureDrop - tpDrop;
                 e.Balanced = true;
                 SetLeavesBalanced(e);
@@ -665,8 +669,8 @@ namespace JalmeNia.Revit.RHeating.Balance
 
         /// <summary>
         /// Walks against the flow from an element, pointing toward the source, and records the in
-        /// and out connectors that UpdatePressureDrop needs. Unlike the tree walks, an empty flow
-        /// setting stops the walk here.
+        /// and out connectors that UpdatePressureDrop needs. As in the tree walks, an empty flow
+        /// setting does not stop the walk.
         /// </summary>
         bool BuildLine(PlumbingTreeElement e, List<ElementId> visited, TreeWalkDirection direction)
         {
@@ -678,7 +682,7 @@ namespace JalmeNia.Revit.RHeating.Balance
             Parameter param;
 
             string flowConfig = ParameterUtilsAc.GetParameter(e.Element, BuiltInParameter.RBS_SYSTEM_FLOW_CONFIGURATION_PARAM)?.AsString();
-            if (flowConfig != null)
+            if (!string.IsNullOrEmpty(flowConfig))
             {
                 if (flowConfig.IndexOf(direction.GetDirection()) < 0)
                     return false;
@@ -871,11 +875,11 @@ namespace JalmeNia.Revit.RHeating.Balance
                             Parameter paramDiametr = ParameterUtilsAc.GetParameter(instance, GlobalRadiatorParameters.NominalDiameter_ParameterName);
                             if (param != null && paramDiametr != null)
                             {
-                                // The diameter to radius ratio is scaled by ten and truncated.
+                                // The radius to diameter ratio is scaled by ten and truncated.
                                 // Example: 20 over 25 gives 8, which falls in the 0.35 band. At
                                 // exactly 7 the second test overrides the first, so the result is
                                 // 0.35.
-                                int n = (int)(paramDiametr.AsDouble() / param.AsDouble() * 10);
+                                int n = (int)(param.AsDouble() / paramDiametr.AsDouble() * 10);
 
                                 if (n <= 7)
                                 {

@@ -125,7 +125,8 @@ namespace JalmeNia.Revit.RHeating.Balance
             String columnName = dataGridView.Columns[e.ColumnIndex].Name;
 
             Parameter parameter = element.GetParameter(columnName);
-            if (parameter == null)
+            // A cleared cell holds DBNull: a text parameter is emptied, a number keeps its value.
+            if (parameter == null || (row.Cells[e.ColumnIndex].Value is DBNull && parameter.StorageType != StorageType.String))
                 return;
             switch (parameter.StorageType)
             {
@@ -143,7 +144,7 @@ namespace JalmeNia.Revit.RHeating.Balance
                         parameter.Set((int)row.Cells[e.ColumnIndex].Value);
                     break;
                 case StorageType.String:
-                    parameter.Set((String)row.Cells[e.ColumnIndex].Value);
+                    parameter.Set(Convert.ToString(row.Cells[e.ColumnIndex].Value));
                     break;
                 default:
                     break;
@@ -244,12 +245,11 @@ namespace JalmeNia.Revit.RHeating.Balance
             // BuildTree assigns to each child.
             FillPipeFixtureInformationDictionary(te);
             
-            // Selecting the root raises AfterSelect, which fills the grid. The selection and width
-            // handlers are attached only afterwards, so that first fill neither pushes a selection
-            // into Revit nor records widths.
+            // Selecting the root raises AfterSelect, which fills the grid; ShowTmpTable attaches the
+            // width handler once that fill's widths are set. The selection handler is attached only
+            // afterwards, so that first fill pushes no selection into Revit.
             treeViewIn.SelectedNode = rootNode;
             dataGridView.SelectionChanged += dataGridView_SelectionChanged;
-            dataGridView.ColumnWidthChanged += dataGridView_ColumnWidthChanged;
         }
         
         /// <summary>
@@ -470,9 +470,9 @@ namespace JalmeNia.Revit.RHeating.Balance
                                         double qhu = (qhmax.AsDouble() * u) / (max_qpt * n);
                                         double al = 0;
                                         double y = sk * qhu;
-                                        // Below 0.015 al stays at the 0.200 floor; inside the
-                                        // range it grows from 0.200 with beta.
-                                        if (0.015 <= y && y <= 10)
+                                        // Below 0.015 al stays at the 0.200 floor; above it
+                                        // grows from 0.200 with beta.
+                                        if (0.015 <= y)
                                         {
                                             double beta = y - 0.015;
                                             al = 0.200d + 0.777 * Math.Pow(beta, 0.686);
@@ -492,7 +492,8 @@ namespace JalmeNia.Revit.RHeating.Balance
                                         }
                                         catch (Exception ex)
                                         {
-                                            string L = ex.Message;
+                                            MessageBox.Show(ex.Message, CurrentPackage.Package.DisplayName,
+                                                MessageBoxButtons.OK, MessageBoxIcon.Information);
                                         }
                                     }
                                 }

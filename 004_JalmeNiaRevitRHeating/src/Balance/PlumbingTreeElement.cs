@@ -59,13 +59,12 @@ namespace JalmeNia.Revit.RHeating.Balance
                     return true;
                 return false;
             }
-            // Any assigned value, false included, writes 1, so this setter can mark an element
-            // balanced but never clear it; a missing parameter is skipped silently.
+            // A missing parameter is skipped silently.
             set
             {
                 Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.e, GlobalRadiatorParameters.Balanced_ParameterName);
                 if (p != null)
-                    p.Set(1);
+                    p.Set(value ? 1 : 0);
             }
         }
         public Connector ConnectorIn

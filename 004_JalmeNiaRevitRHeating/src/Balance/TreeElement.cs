@@ -48,12 +48,11 @@ namespace JalmeNia.Revit.RHeating.Balance
                     return true;
                 return false;
             }
-            // Writes 1 for any assigned value, so false never clears the flag.
             set
             {
                 Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.e, GlobalRadiatorParameters.Balanced_ParameterName);
                 if (p != null)
-                    p.Set(1);
+                    p.Set(value ? 1 : 0);
             }
         }
         public Connector ConnectorIn

@@ -102,13 +102,11 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 
         columns = new List<string>(categoryArray.Length);
 
-        bool correctFormat = true;
-        // The result reflects only the last header cell: a cell with "##" followed by one without
-        // fails, but the reverse order passes.
-        foreach (string _ in categoryArray)
+        // Every header cell after the first, which names the types, must carry "##".
+        bool correctFormat = categoryArray.Length > 1;
+        foreach (string _ in categoryArray.Skip(1))
         {
-          if (_.IndexOf("##") >= 0) { correctFormat = true; }
-          else { correctFormat = false; }
+          if (_.IndexOf("##") < 0) { correctFormat = false; }
         }
         if (correctFormat)
         {
@@ -140,8 +138,9 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         {
           try
           {
-            // Разбиваем на части строку
-            string[] items = line.Split(',');
+            // Разбиваем на части строку: a value holding a comma or a quote comes quoted (SaveToFile)
+            string[] items = new Microsoft.VisualBasic.FileIO.TextFieldParser(new StringReader(line))
+              { Delimiters = new[] { "," }, HasFieldsEnclosedInQuotes = true, TrimWhiteSpace = false }.ReadFields();
             // Ошибка. Количество элементов должно соответствовать количеству столбцов.
             if (items.Count() != columns.Count)
             {
@@ -149,10 +148,10 @@ namespace JalmeNia.Revit.RHeating.FamilyData
               return false;
             }
             FamilyDataRow row = new FamilyDataRow(items, parameterIndex);
-            // A duplicate type name throws and the catch below drops that row silently; a wrong
-            // column count instead aborts the whole read.
-            rowIndex.Add(items[0], row);
+            // A duplicate type name keeps its row but only the first row is indexed by that name;
+            // a wrong column count instead aborts the whole read.
             rows.Add(row);
+            rowIndex.Add(items[0], row);
           }
           catch { }
         }
@@ -166,7 +165,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       try
       {
         // Создаем StreamWriter
-        using (streamWriter = new StreamWriter(fileName))
+        using (streamWriter = new StreamWriter(fileName, false, Encoding.Default))
         {
           // Записываем первую строку: названия колонок
           streamWriter.WriteLine(firstLine);
@@ -188,9 +187,9 @@ namespace JalmeNia.Revit.RHeating.FamilyData
               }
               else
               {
-                // A value containing a comma is not quoted, so it will split into extra cells when
-                // the file is read again.
-                line += row[col].ToString();
+                // A value containing a comma or a quote is quoted, so it reads back as one cell.
+                string value = row[col].ToString();
+                line += value.IndexOfAny(new[] { ',', '"' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
               }
             }
             streamWriter.WriteLine(line);

@@ -270,6 +270,8 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 
             radiator.Recalculate(true);
 
+            // Detached while the row is written back, so the writes do not recalculate it again.
+            bidBrowser.DataGridView.CellValueChanged -= DataGridView_CellValueChanged;
             foreach (DataGridViewColumn column in bidBrowser.DataGridView.Columns)
             {
                 if (!column.ReadOnly)
@@ -277,6 +279,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                     row.Cells[column.Name].Value = radiator.GetValue(column.Name);
                 }
             }
+            bidBrowser.DataGridView.CellValueChanged += DataGridView_CellValueChanged;
             SetReadOnly(true);
 
         }
@@ -422,6 +425,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                 bidBrowser.DataGridView.CellValueChanged += DataGridView_CellValueChanged;
                 SetReadOnly(true);
             }
+            fr.Dispose();
         }
         /// <summary>
         /// Saved into static fields so SetPosition can restore them when the form is shown again.
@@ -482,8 +486,8 @@ namespace JalmeNia.Revit.RHeating.FamilyData
             ConfigAppDomain.ShowHelp();
         }
         /// <summary>
-        /// The first chosen file sets the table's columns. A later file is merged only when each of
-        /// its columns already exists in that table.
+        /// The first chosen file sets the table's columns. A later file is merged only when it has
+        /// exactly the columns of that table.
         /// </summary>
         private void miOpen_Click(object sender, EventArgs e)
         {
@@ -523,12 +527,11 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                         _openFiles.Add(openFileDialog1.FileNames[0]);
                         for (int i = 1; i < openFileDialog1.FileNames.Length; i++)
                         {
-                            // fd ends up referring to the last file read. Save calls SaveToFile on
-                            // it.
-                            fd = new FamilyData(uiApp, rfaFileName, openFileDialog1.FileNames[i]);
-                            var dataT = fd.ToDataTable();
+                            // fd stays the first file's, whose header names the table's columns.
+                            // Save calls SaveToFile on it.
+                            var dataT = new FamilyData(uiApp, rfaFileName, openFileDialog1.FileNames[i]).ToDataTable();
 
-                            bool isGood = true;
+                            bool isGood = dataT.Columns.Count == dataTable.Columns.Count;
                             foreach (DataColumn dataColumn in dataT.Columns)
                             {
                                 if (!dataTable.Columns.Contains(dataColumn.ColumnName))
@@ -633,12 +636,13 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                     // Duplicates are detected by exact path string only.
                     if (!_openFiles.Contains(openFileDialog1.FileNames[i]))
                     {
-                        fd = new FamilyData(uiApp, rfaFileName, openFileDialog1.FileNames[i]);
-                        if (fd.goodFormat)
+                        // fd stays the opened file's, whose header Save writes.
+                        var added = new FamilyData(uiApp, rfaFileName, openFileDialog1.FileNames[i]);
+                        if (added.goodFormat)
                         {
-                            var data = fd.ToDataTable();
+                            var data = added.ToDataTable();
 
-                            bool isGood = true;
+                            bool isGood = data.Columns.Count == dataTable.Columns.Count;
                             foreach (DataColumn dataColumn in data.Columns)
                             {
                                 if (!dataTable.Columns.Contains(dataColumn.ColumnName))
@@ -817,10 +821,9 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                         _openFiles.Add(openFileDialog1.FileNames[0]);
                         for (int i = 1; i < openFileDialog1.FileNames.Length; i++)
                         {
-                            fd = new FamilyData(uiApp, rfaFileName, openFileDialog1.FileNames[i]);
-                            var dataT = fd.ToDataTable();
+                            var dataT = new FamilyData(uiApp, rfaFileName, openFileDialog1.FileNames[i]).ToDataTable();
 
-                            bool isGood = true;
+                            bool isGood = dataT.Columns.Count == dataTable.Columns.Count;
                             foreach (DataColumn dataColumn in dataT.Columns)
                             {
                                 if (!dataTable.Columns.Contains(dataColumn.ColumnName))

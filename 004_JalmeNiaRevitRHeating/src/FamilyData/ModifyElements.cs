@@ -501,6 +501,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
               });
             }
           }
+          radiatorParametersForm.Dispose();
         }
       }
     }
@@ -628,15 +629,21 @@ namespace JalmeNia.Revit.RHeating.FamilyData
           }
           catch { }
         }
-        // SCP and the correction factor have no inner try, so a failure here jumps to the outer
-        // catch and skips every write that follows.
         if (scpParameter != null)
         {
-          scpParameter.Set((int)rpRecalculate.GetValue(GlobalRadiatorParameters.SCP_ParameterName));
+          try
+          {
+            scpParameter.Set((int)rpRecalculate.GetValue(GlobalRadiatorParameters.SCP_ParameterName));
+          }
+          catch { }
         }
         if (massFlowCorrectionFactorParameter != null)
         {
-          massFlowCorrectionFactorParameter.Set((double)rpRecalculate.GetValue(GlobalRadiatorParameters.Factor_ParameterName));
+          try
+          {
+            massFlowCorrectionFactorParameter.Set((double)rpRecalculate.GetValue(GlobalRadiatorParameters.Factor_ParameterName));
+          }
+          catch { }
         }
         if (flowParameter != null)
         {

@@ -13,7 +13,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     public partial class RadiatorParameters
     {
         /// <summary>
-        /// The layout choice ("1".."4") of SetLayoutValue; kept for the session only.
+        /// The layout choice ("1".."5") of SetLayoutValue; kept for the session only.
         /// </summary>
         public static string LayoutValue = "1";
 

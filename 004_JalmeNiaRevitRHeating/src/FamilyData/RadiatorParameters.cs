@@ -623,7 +623,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                 // a/b fit. A failure, such as a missing key, returns 0.
                 if (KvFactor > 0 && kv <= 0)
                 {
-                    PressureDropRValue = Math.Pow(theFlow, 2) * KvFactor / 2 * 0.98 / (3.14 * Math.Pow(theDiameter, 2) / 4) * 1 ;
+                    PressureDropRValue = Math.Pow(theFlow / 1000, 2) * KvFactor / 2 * 0.98 / Math.Pow(3.14 * Math.Pow(theDiameter, 2) / 4, 2) * 1000 / 9.8;
                 }
                 else
                 {
