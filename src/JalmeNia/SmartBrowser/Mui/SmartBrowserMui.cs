@@ -5,8 +5,6 @@ namespace JalmeNia.SmartBrowser.Mui;
 
 using System.Runtime.CompilerServices;
 using Ac.Mui;
-using global::JalmeNia.SmartBrowser;
-using global::JalmeNia.SmartBrowser.Mui;
 
 public static class SmartBrowserMui
 {
@@ -17,8 +15,7 @@ public static class SmartBrowserMui
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetString(string mlCode, string defaultValue="")
     {
-        var result = Localization.GetString(Assembly.GetExecutingAssembly(), mlCode, defaultValue);
-        return result;
+        return Localization.GetString(Assembly.GetExecutingAssembly(), mlCode, defaultValue);
     }
     public static void SetControlsText(Control container) => Localization.SetControlsText(container);
 }

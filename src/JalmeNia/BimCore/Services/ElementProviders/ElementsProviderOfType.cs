@@ -21,11 +21,10 @@ namespace JalmeNia.BimCore.Services.ElementProviders
         /// Each call runs a fresh lookup against the given document, so results reflect that
         /// document's current contents and nothing is cached between calls.
         /// </summary>
-        public List<Element> Provide(Autodesk.Revit.DB.Document doc)
+        public List<Element> Provide(Document doc)
         {
-            List<Element> elements = CollectorUtils
+            return CollectorUtils
                 .GetElementsOfCategoryClass(doc, _type);
-            return elements;
         }
     }
 }
