@@ -22,13 +22,13 @@ namespace JalmeNia.Revit.Extentions.AppVerCheckUtils
         /// </summary>
         public static bool IsUpdateRequiredForCurrentBuild(string appShortName, ref string updateUrl, string packageId, int versionMinor, int versionMajor, int versionBuild)
         {
-            string answer = Environment.GetEnvironmentVariable(UpdateServiceSetting);
-            if (string.IsNullOrEmpty(answer) || !File.Exists(answer))
+            string answerFile = Environment.GetEnvironmentVariable(UpdateServiceSetting);
+            if (string.IsNullOrEmpty(answerFile) || !File.Exists(answerFile))
             {
                 return false;
             }
             Version current = new Version(versionMajor, versionMinor, versionBuild);
-            XElement newest = XDocument.Load(answer).Root.Elements("Build")
+            XElement newest = XDocument.Load(answerFile).Root.Elements("Build")
                 .Where(b => (string)b.Attribute("Package") == packageId && (string)b.Attribute("App") == appShortName)
                 .OrderByDescending(ListedVersion).FirstOrDefault();
             if (newest == null || ListedVersion(newest) <= current)

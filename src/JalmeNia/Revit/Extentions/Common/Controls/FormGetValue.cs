@@ -36,7 +36,7 @@ namespace JalmeNia.Revit.Extentions.Common.Controls
             var layout = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 2 };
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
-            Control editor = valueType == typeof(bool) ? (Control)checkBox : textBox;
+            Control editor = valueType == typeof(bool) ? checkBox : textBox;
             layout.Controls.Add(editor, 0, 0);
             layout.SetColumnSpan(editor, 2);
             layout.Controls.Add(ok, 0, 1);
