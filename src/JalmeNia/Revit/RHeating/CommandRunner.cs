@@ -2626,7 +2626,7 @@ namespace JalmeNia.Revit.RHeating
                     selectedIrregularElementCheckParameter1,
                     selectedIrregularElementCheckParameter2);
 
-                balancer2.BalanceSystem2();
+                balancer2.BalanceCircuits();
 
                 _uiApp.ActiveUIDocument.Document.Regenerate();
 

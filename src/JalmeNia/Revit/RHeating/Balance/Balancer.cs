@@ -34,7 +34,7 @@ public class Balancer
 		return teSupply;
 	}
 
-	public void BalanceSystem2()
+	public void BalanceCircuits()
 	{
 		List<TreeElement> lStSupply;
 		List<TreeElement> lStReturn; 
@@ -154,15 +154,15 @@ public class Balancer
 	/// </summary>
 	private void BalanceSet(List<TreeElement> set)
 	{
-		double fMax= double.MaxValue;
+		double fMin= double.MaxValue;
 		TreeElement commonNode= set[0].Parent;
 		Parameter pb;
 
 		foreach (TreeElement te1 in set)
 		{
-			if (te1.PressureDropB<fMax)
+			if (te1.PressureDropB<fMin)
 			{
-				fMax= te1.PressureDropB;
+				fMin= te1.PressureDropB;
 			}
 		}
 		foreach (TreeElement te1 in set)
@@ -170,7 +170,7 @@ public class Balancer
 			Parameter p1;
 
 			p1= te1.Element.GetParameter(GlobalRadiatorParameters.PressureDropB_ParameterName);
-			te1.PressureDropB-= fMax;
+			te1.PressureDropB-= fMin;
 			if (p1!=null)
 			{
 				p1.Set(te1.PressureDropB);
@@ -179,10 +179,10 @@ public class Balancer
 		}
 		pb= commonNode.Element.GetParameter(GlobalRadiatorParameters.PressureDropB_ParameterName);
 		commonNode.Balanced= true;
-		commonNode.PressureDropB= fMax;
+		commonNode.PressureDropB= fMin;
 		if (pb!=null)
 		{
-			pb.Set(fMax);
+			pb.Set(fMin);
 		}
 	}
 

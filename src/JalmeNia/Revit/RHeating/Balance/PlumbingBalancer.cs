@@ -44,7 +44,7 @@ namespace JalmeNia.Revit.RHeating.Balance
         /// branches, then sibling sets are trimmed and the shared part is moved onto their parent.
         /// Needs BuildBalancingTrees to run first so the leaf maps are filled.
         /// </summary>
-        public void BalanceSystem2()
+        public void BalanceCircuits()
         {
             // Set Drop
             List<PlumbingTreeElement> leavesSupplyList = new List<PlumbingTreeElement>();
@@ -293,13 +293,13 @@ namespace JalmeNia.Revit.RHeating.Balance
         /// </summary>
         public void BalanceSystem()
         {
-            bool recursion = false;
-            for (int i = 0; !recursion && i < 10; ++i)
+            bool balanced = false;
+            for (int i = 0; !balanced && i < 10; ++i)
             {
-                recursion = BalanceSystem(teSupply, new TreeWalkDirection(TreeWalkDirection.Direction.Supply));
+                balanced = BalanceSystem(teSupply, new TreeWalkDirection(TreeWalkDirection.Direction.Supply));
                 // Both trees must succeed in the same round to end the loop; the return pass runs
                 // even after the supply pass has failed.
-                recursion &= BalanceSystem(teReturn, new TreeWalkDirection(TreeWalkDirection.Direction.Return));
+                balanced &= BalanceSystem(teReturn, new TreeWalkDirection(TreeWalkDirection.Direction.Return));
             }
         }
 
@@ -558,8 +558,7 @@ namespace JalmeNia.Revit.RHeating.Balance
                     {
                         if (c.Direction == d.GetFlowOut())
                         {
-                            ConnectorSet allRefs = c.AllRefs;
-                            foreach (Connector c2 in allRefs)
+                            foreach (Connector c2 in c.AllRefs)
                             {
                                 if (c2.ConnectorType != ConnectorType.Logical)
                                 {
@@ -636,8 +635,7 @@ namespace JalmeNia.Revit.RHeating.Balance
                     {
                         if (c.Direction == d.GetFlowOut())
                         {
-                            ConnectorSet allRefs = c.AllRefs;
-                            foreach (Connector c2 in allRefs)
+                            foreach (Connector c2 in c.AllRefs)
                             {
                                 if (c2.ConnectorType != ConnectorType.Logical)
                                 {
@@ -735,8 +733,7 @@ namespace JalmeNia.Revit.RHeating.Balance
                             {
                                 e.ConnectorOut = c;
                             }
-                            ConnectorSet allRefs = c.AllRefs;
-                            foreach (Connector c2 in allRefs)
+                            foreach (Connector c2 in c.AllRefs)
                             {
                                 if (c2.ConnectorType != ConnectorType.Logical)
                                 {
