@@ -11,7 +11,7 @@ namespace JalmeNia.Revit.RHeating.Balance
     public class PlumbingTreeElement
     {
         /// <summary> Pipe element</summary>
-        private Element e;
+        private Element element;
         /// <summary> Optimization information</summary>
         private bool optimized;
         /// <summary> Connector out</summary>
@@ -54,7 +54,7 @@ namespace JalmeNia.Revit.RHeating.Balance
         {
             get
             {
-                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.e, GlobalRadiatorParameters.Balanced_ParameterName);
+                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.element, GlobalRadiatorParameters.Balanced_ParameterName);
                 if (p != null && p.AsInteger() == 1)
                     return true;
                 return false;
@@ -62,7 +62,7 @@ namespace JalmeNia.Revit.RHeating.Balance
             // A missing parameter is skipped silently.
             set
             {
-                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.e, GlobalRadiatorParameters.Balanced_ParameterName);
+                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.element, GlobalRadiatorParameters.Balanced_ParameterName);
                 if (p != null)
                     p.Set(value ? 1 : 0);
             }
@@ -80,14 +80,14 @@ namespace JalmeNia.Revit.RHeating.Balance
         }
         public Element Element
         {
-            get{return e;}
+            get{return element;}
         }
         /// <summary>
         /// Throws when built with the parameterless constructor, since the element is then null.
         /// </summary>
         public ElementId Id
         {
-            get { return e.Id; }
+            get { return element.Id; }
         }
         public PlumbingTreeElement Parent
         {
@@ -138,7 +138,7 @@ namespace JalmeNia.Revit.RHeating.Balance
         public PlumbingTreeElement(Element e)
             : this()
         {
-            this.e = e;
+            this.element = e;
             Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(e, BuiltInParameter.RBS_PIPE_VELOCITY_PARAM);
             if (p != null)
                 velocity = p.AsDouble();

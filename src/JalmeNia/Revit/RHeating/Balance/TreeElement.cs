@@ -11,7 +11,7 @@ namespace JalmeNia.Revit.RHeating.Balance
     public class TreeElement
     {
         /// <summary> Pipe element</summary>
-        private Element e;
+        private Element element;
         /// <summary> Optimization information</summary>
         private bool optimized;
         /// <summary> Connector out</summary>
@@ -43,14 +43,14 @@ namespace JalmeNia.Revit.RHeating.Balance
         {
             get
             {
-                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.e, GlobalRadiatorParameters.Balanced_ParameterName);
+                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.element, GlobalRadiatorParameters.Balanced_ParameterName);
                 if (p != null && p.AsInteger() == 1)
                     return true;
                 return false;
             }
             set
             {
-                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.e, GlobalRadiatorParameters.Balanced_ParameterName);
+                Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(this.element, GlobalRadiatorParameters.Balanced_ParameterName);
                 if (p != null)
                     p.Set(value ? 1 : 0);
             }
@@ -68,12 +68,12 @@ namespace JalmeNia.Revit.RHeating.Balance
         }
         public Element Element
         {
-            get { return e; }
+            get { return element; }
         }
         public ElementId Id
         {
             // Throws when no element was given, as with the parameterless constructor.
-            get { return e.Id; }
+            get { return element.Id; }
         }
         public TreeElement Parent
         {
@@ -121,7 +121,7 @@ namespace JalmeNia.Revit.RHeating.Balance
         public TreeElement(Element e)
             : this()
         {
-            this.e = e;
+            this.element = e;
             Parameter p = ElementUtils.ParameterUtilsAc.GetParameter(e, BuiltInParameter.RBS_PIPE_VELOCITY_PARAM);
             if (p != null)
                 velocity = p.AsDouble();
