@@ -334,7 +334,7 @@ namespace JalmeNia.Revit.RHeating.Balance
             this.ShowIcon = false;
             this.Text = "Balance ";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.BalancingForm_FormClosing);
-            this.Load += new System.EventHandler(this.BalancingFormForm_Load);
+            this.Load += new System.EventHandler(this.BalancingForm_Load);
             this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.OpenHelp);
             this.tableLayoutPanelGrid.ResumeLayout(false);
             this.tableLayoutPanelGrid.PerformLayout();

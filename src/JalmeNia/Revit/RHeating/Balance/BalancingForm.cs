@@ -402,21 +402,21 @@ namespace JalmeNia.Revit.RHeating.Balance
                     // The rows shown now, possibly filtered, are remembered by their
                     // ElementInfoCS. The table is rebuilt for the new columns and the same rows
                     // are kept.
-                    var mark2Id = new HashSet<ElementInfoCS>();
+                    var shownElements = new HashSet<ElementInfoCS>();
 
                     foreach (DataGridViewRow row in dataGridView.Rows)
                     {
                         if (dataGridView.Columns.Contains(GlobalRadiatorParameters.AGAElementHid_ParameterName))
                         {
                             var eInfo = (ElementInfoCS)row.Cells[GlobalRadiatorParameters.AGAElementHid_ParameterName].Value;
-                            mark2Id.Add(eInfo);
+                            shownElements.Add(eInfo);
                         }
 
                     }
                     // The rebuild creates new ElementInfoCS instances, so rows survive the filter
                     // only as far as ElementInfoCS equality matches them across builds.
                     treeViewIn_AfterSelect(treeViewIn, new TreeViewEventArgs(treeViewIn.SelectedNode));
-                    FilterRows((x) => { return mark2Id.Contains((ElementInfoCS)((DataRow)x)[GlobalRadiatorParameters.AGAElementHid_ParameterName]); });
+                    FilterRows((x) => { return shownElements.Contains((ElementInfoCS)((DataRow)x)[GlobalRadiatorParameters.AGAElementHid_ParameterName]); });
                 }
             }
         }
@@ -457,7 +457,7 @@ namespace JalmeNia.Revit.RHeating.Balance
 
         void btDrawTable_Click(object sender, EventArgs e)
         {
-            var g = this.FindForm();
+            FindForm();
             dataGridView.AllowUserToAddRows = false;
             Form f = new TableDataFormatForm(dataGridView, uiApp, null);
             f.ShowDialog();
@@ -594,9 +594,9 @@ namespace JalmeNia.Revit.RHeating.Balance
             {
                 // Each selected column gets its own sorted distinct list, ignoring DBNull. The
                 // lists sit side by side in dt, so a shorter list leaves DBNull in its lower rows.
-                var grupedRows = dataGridView.Rows.Cast<DataGridViewRow>().Where(row => row.Visible && ((DataGridViewCell)row.Cells[column.Index]).Value != DBNull.Value).OrderBy(row => row.Cells[column.Index].Value).Select(row => row.Cells[column.Index].Value).Distinct();
+                var distinctValues = dataGridView.Rows.Cast<DataGridViewRow>().Where(row => row.Visible && row.Cells[column.Index].Value != DBNull.Value).OrderBy(row => row.Cells[column.Index].Value).Select(row => row.Cells[column.Index].Value).Distinct();
                 int j = 0;
-                foreach (var row in grupedRows)
+                foreach (var value in distinctValues)
                 {
                     DataRow dr;
                     if (j < dt.Rows.Count)
@@ -608,7 +608,7 @@ namespace JalmeNia.Revit.RHeating.Balance
                         dr = dt.NewRow();
                         dt.Rows.Add(dr);
                     }
-                    dr[column.Name] = row;
+                    dr[column.Name] = value;
                     j++;
                 }
             }
@@ -702,7 +702,7 @@ namespace JalmeNia.Revit.RHeating.Balance
             }
         }
 
-        private void BalancingFormForm_Load(object sender, EventArgs e)
+        private void BalancingForm_Load(object sender, EventArgs e)
         {
             this.SetPosition();
         }

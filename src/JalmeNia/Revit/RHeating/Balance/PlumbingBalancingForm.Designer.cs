@@ -353,8 +353,8 @@ namespace JalmeNia.Revit.RHeating.Balance
             this.Name = "PlumbingBalancingForm";
             this.ShowIcon = false;
             this.Text = "Balance ";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.BalancingForm_FormClosing);
-            this.Load += new System.EventHandler(this.BalancingFormForm_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.PlumbingBalancingForm_FormClosing);
+            this.Load += new System.EventHandler(this.PlumbingBalancingForm_Load);
             this.HelpRequested += OpenHelp;
             this.tableLayoutPanelGrid.ResumeLayout(false);
             this.tableLayoutPanelGrid.PerformLayout();

@@ -862,8 +862,7 @@ namespace JalmeNia.Revit.RHeating.Balance
 
         private void removeAllFiltersToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            TreeViewEventArgs te = new TreeViewEventArgs(treeViewIn.SelectedNode);
-            treeViewIn_AfterSelect(sender, te);
+            treeViewIn_AfterSelect(sender, new TreeViewEventArgs(treeViewIn.SelectedNode));
         }
 
         /// <summary>
@@ -964,7 +963,7 @@ namespace JalmeNia.Revit.RHeating.Balance
         
         #endregion
 
-        private void BalancingForm_FormClosing(object sender, FormClosingEventArgs e)
+        private void PlumbingBalancingForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             locationX = this.Location.X;
             locationY = this.Location.Y;
@@ -990,7 +989,7 @@ namespace JalmeNia.Revit.RHeating.Balance
             }
         }
 
-        private void BalancingFormForm_Load(object sender, EventArgs e)
+        private void PlumbingBalancingForm_Load(object sender, EventArgs e)
         {
             SetPosition();
         }
