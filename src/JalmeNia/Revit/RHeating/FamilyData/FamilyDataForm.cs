@@ -189,7 +189,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         {
             menuStrip.Visible = false;
 
-            bidBrowser.Init(uiApp, dataTable, (BidBrowserControler)controler);
+            bidBrowser.Init(uiApp, dataTable, controler);
             this.columnInfo = columnInfo;
 
             bidBrowser.DataGridView.CellValueChanged += DataGridView_CellValueChanged2;
@@ -561,7 +561,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 
                         InitParameters(dataTable);
 
-                        bidBrowser.Init(uiApp, dataTable, (BidBrowserControler)controler);
+                        bidBrowser.Init(uiApp, dataTable, controler);
 
                         menuItemSave.Enabled = true;
                         menuItemSaveView.Enabled = true;
@@ -677,7 +677,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                 }
 
                 // Rebind so the rows just added appear in the grid.
-                bidBrowser.Init(uiApp, dataTable, (BidBrowserControler)controler);
+                bidBrowser.Init(uiApp, dataTable, controler);
             }
         }
 
@@ -854,7 +854,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                         InitParameters(dataTable);
 
 
-                        bidBrowser.Init(uiApp, dataTable, (BidBrowserControler)controler);
+                        bidBrowser.Init(uiApp, dataTable, controler);
 
                         menuItemSave.Enabled = true;
                         menuItemSaveView.Enabled = true;

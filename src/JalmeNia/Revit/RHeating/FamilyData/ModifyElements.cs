@@ -49,7 +49,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       elementBrowser.controler = new ElementInfoControler(GlobalRadiatorParameters.RadiatorsModifyConfigurationDataFile);
       // Restricts the browser to the single built-in category with this id; the true argument to
       // SelectCategoryModify2 is passed as is.
-      HashSet<long> categoryIds = new HashSet<long>(new long[]{-2001140});
+      HashSet<long> categoryIds = new HashSet<long>(new long[]{(long)BuiltInCategory.OST_MechanicalEquipment});
       SelectCategoryModify2 selCat = new SelectCategoryModify2(uiApp, true);
       selCat.CategoryIds = categoryIds;
       // When the browser cannot initialise, the dialog is never shown and Cancel is returned at
@@ -59,19 +59,19 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         return DialogResult.Cancel;
       }
       // Override visibility from settings file.
-      ((ToolStrip)elementBrowser.bidBrowser.GridContextMenu).Items["menuItemDeleteRows"].Visible = true;
+      elementBrowser.bidBrowser.GridContextMenu.Items["menuItemDeleteRows"].Visible = true;
       // Custom items go just after the first separator of the grid menu; with no separator the
       // index is 0, so they land at the top.
-      int menuItemCount = GetFirstMenuSeparatorIndex(((ToolStrip)elementBrowser.BidBrowser.GridContextMenu).Items);
+      int menuItemCount = GetFirstMenuSeparatorIndex(elementBrowser.BidBrowser.GridContextMenu.Items);
       // Add separator.
-      ((ToolStrip)elementBrowser.BidBrowser.GridContextMenu).Items.Insert(menuItemCount, new ToolStripSeparator());
+      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(menuItemCount, new ToolStripSeparator());
       // Radiator Parameters
       this.menuItemRadiatorParameters = new ToolStripMenuItem();
       this.menuItemRadiatorParameters.Name = "menuItemRadiatorParameters";
       this.menuItemRadiatorParameters.Size = new System.Drawing.Size(203, 22);
       this.menuItemRadiatorParameters.Text = Ac.Mui.Localization.GetString(menuItemRadiatorParameters.Name);
       this.menuItemRadiatorParameters.Click += new System.EventHandler(miRadiatorParameters_Click);
-      ((ToolStrip)elementBrowser.BidBrowser.GridContextMenu).Items.Insert(menuItemCount + 1, menuItemRadiatorParameters);
+      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(menuItemCount + 1, menuItemRadiatorParameters);
       // Pressure Drop
       this.menuItemPressureDrop = new ToolStripMenuItem();
       // Inserted at the same index as Radiator Parameters, so this item ends up above it in the
@@ -82,7 +82,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       // The whole pressure-drop submenu starts hidden; its two show items still have click
       // handlers and are enabled or disabled in GridContextMenu_Opening.
       this.menuItemPressureDrop.Visible = false;
-      ((ToolStrip)elementBrowser.BidBrowser.GridContextMenu).Items.Insert(menuItemCount + 1, menuItemPressureDrop);
+      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(menuItemCount + 1, menuItemPressureDrop);
       // Show Supply Pressure Drop
       this.menuItemShowSupplyDrop = new ToolStripMenuItem();
       this.menuItemShowSupplyDrop.Name = "menuItemShowSupplyDrop";
@@ -98,7 +98,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       this.menuItemShowReturnDrop.Click += new System.EventHandler(miShowReturnDrop_Click);
       this.menuItemPressureDrop.DropDownItems.Add(this.menuItemShowReturnDrop);
       // events
-      ((ToolStripDropDown)elementBrowser.BidBrowser.GridContextMenu).Opening += new System.ComponentModel.CancelEventHandler(this.GridContextMenu_Opening);
+      elementBrowser.BidBrowser.GridContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.GridContextMenu_Opening);
       Ac.Mui.Localization.SetControlsText(this);
       Ac.Mui.Localization.SetControlText(elementBrowser.bidBrowser);
       return base.ShowDialog();
@@ -165,7 +165,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     private void miKValue_Click(object sender, EventArgs e)
     {
       IEnumerable<DataGridViewRow> dataGridViewRows = elementBrowser.BidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
-        .Where(cell => ((DataGridViewBand)cell.OwningRow).Visible)
+        .Where(cell => cell.OwningRow.Visible)
         .Select(cell => cell.OwningRow).Distinct();
 
       foreach (DataGridViewRow dataGridViewRow in dataGridViewRows)
@@ -260,7 +260,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     private void miTotalPressureDrop_Click(object sender, EventArgs e)
     {
       IEnumerable<DataGridViewRow> dataGridViewRows = elementBrowser.BidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
-        .Where(cell => ((DataGridViewBand)cell.OwningRow).Visible)
+        .Where(cell => cell.OwningRow.Visible)
         .Select(cell => cell.OwningRow).Distinct();
 
       foreach (DataGridViewRow dataGridViewRow in dataGridViewRows)
@@ -285,7 +285,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     private void miShowReturnDrop_Click(object sender, EventArgs e)
     {
       IEnumerable<DataGridViewRow> dataGridViewRows = elementBrowser.BidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
-        .Where(cell => ((DataGridViewBand)cell.OwningRow).Visible)
+        .Where(cell => cell.OwningRow.Visible)
         .Select(cell => cell.OwningRow).Distinct();
 
       Balancer balancer = new Balancer();
@@ -305,7 +305,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     private void miShowSupplyDrop_Click(object sender, EventArgs e)
     {
       IEnumerable<DataGridViewRow> dataGridViewRows = elementBrowser.BidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
-        .Where(cell => ((DataGridViewBand)cell.OwningRow).Visible)
+        .Where(cell => cell.OwningRow.Visible)
         .Select(cell => cell.OwningRow).Distinct();
 
       Balancer balancer = new Balancer();
@@ -327,7 +327,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       // A deferred LINQ query: each foreach and Count() below reads the grid's current selection
       // again.
       IEnumerable<DataGridViewRow> dataGridViewRows = elementBrowser.BidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
-        .Where(cell => ((DataGridViewBand)cell.OwningRow).Visible)
+        .Where(cell => cell.OwningRow.Visible)
         .Select(cell => cell.OwningRow).Distinct();
 
       foreach (DataGridViewRow dataGridViewRow in dataGridViewRows)
@@ -411,7 +411,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     {
       // Several selected cells in one row yield that row once per cell, hence Distinct below.
       IEnumerable<DataGridViewRow> dataGridViewRows = elementBrowser.BidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
-        .Where(cell => ((DataGridViewBand)cell.OwningRow).Visible)
+        .Where(cell => cell.OwningRow.Visible)
         .Select(cell => cell.OwningRow);
       if (dataGridViewRows != null)
       {
