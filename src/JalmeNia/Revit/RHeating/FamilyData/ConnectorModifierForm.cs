@@ -23,7 +23,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 {
     public partial class ConnectorModifierForm : System.Windows.Forms.Form, JalmeNia.Revit.Extentions.Utilities.IF1Help
     {
-        string seletcedConnector;
+        string selectedConnector;
         RadiatorParameters rp;
         private Autodesk.Revit.UI.UIApplication _uiApp;
         private static int locationX, locationY, height, width;
@@ -51,7 +51,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
             if (connectorTypeChanger1.listView.SelectedItems.Count > 0)
             {
                 ListViewItem lvi = connectorTypeChanger1.listView.SelectedItems[0];
-                this.seletcedConnector = (string)lvi.Tag;
+                this.selectedConnector = (string)lvi.Tag;
                 connectorTypeChanger1.pictureBox.BackgroundImage = lvi.ImageList.Images[lvi.ImageKey];
             }
         }
@@ -86,12 +86,12 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         private void buttonOK_Click(object sender, EventArgs e)
         {
             // With no position picked, rp keeps the connection values loaded from the rows.
-            if (this.seletcedConnector != null)
+            if (this.selectedConnector != null)
             {
                 // The first character of the tag goes to one parameter and the second to the
                 // other; tag "24" gives 2 and 4.
-                rp.SetValue(GlobalRadiatorParameters.SCP_ParameterName, Int32.Parse(this.seletcedConnector.Substring(0, 1)));
-                rp.SetValue(GlobalRadiatorParameters.RCP_ParameterName, Int32.Parse(this.seletcedConnector.Substring(1, 1)));
+                rp.SetValue(GlobalRadiatorParameters.SCP_ParameterName, Int32.Parse(this.selectedConnector.Substring(0, 1)));
+                rp.SetValue(GlobalRadiatorParameters.RCP_ParameterName, Int32.Parse(this.selectedConnector.Substring(1, 1)));
             }
 
             foreach (DataGridViewRow dr in elementBrowser2.BidBrowser.DataGridView.Rows)
@@ -154,22 +154,22 @@ namespace JalmeNia.Revit.RHeating.FamilyData
             if (rp.IsValueTheSame(GlobalRadiatorParameters.ConnectionType_ParameterName))
             {
                 // Semicolon list with empty parts skipped; "12;24;" gives items "12" and "24".
-                var tempCTParts = rp.GetValue(GlobalRadiatorParameters.ConnectionType_ParameterName).ToString().Split(';');
-                foreach (string temp in tempCTParts)
+                var connectionTypes = rp.GetValue(GlobalRadiatorParameters.ConnectionType_ParameterName).ToString().Split(';');
+                foreach (string connectionType in connectionTypes)
                 {
-                    if (string.IsNullOrEmpty(temp))
+                    if (string.IsNullOrEmpty(connectionType))
                     {
                         continue;
                     }
                     // The image key must match a name in imageListConnectorChange, or the item
                     // shows no picture.
-                    var tempItem = this.connectorTypeChanger1.listView.Items.Add("SRCP" + temp, "", "SRCP" + temp + ".PNG");
-                    tempItem.Tag = temp;
+                    var item = this.connectorTypeChanger1.listView.Items.Add("SRCP" + connectionType, "", "SRCP" + connectionType + ".PNG");
+                    item.Tag = connectionType;
                     // Preselects the item whose code equals the shared values joined, e.g. 2 and 4
                     // give "24".
-                    if ((rp.IsValueTheSame(GlobalRadiatorParameters.SCP_ParameterName) && rp.IsValueTheSame(GlobalRadiatorParameters.RCP_ParameterName)) && $"{rp.GetValue(GlobalRadiatorParameters.SCP_ParameterName)}{rp.GetValue(GlobalRadiatorParameters.RCP_ParameterName)}".Equals(temp))
+                    if ((rp.IsValueTheSame(GlobalRadiatorParameters.SCP_ParameterName) && rp.IsValueTheSame(GlobalRadiatorParameters.RCP_ParameterName)) && $"{rp.GetValue(GlobalRadiatorParameters.SCP_ParameterName)}{rp.GetValue(GlobalRadiatorParameters.RCP_ParameterName)}".Equals(connectionType))
                     {
-                        tempItem.Selected = true;
+                        item.Selected = true;
                     }
                 }
             }
