@@ -88,10 +88,10 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       rowIndex = new Dictionary<string, FamilyDataRow>();
       rows = new List<FamilyDataRow>(100);
       // Создаем StreamReader
-      using (StreamReader sourceCode = new StreamReader(fileName, Encoding.Default))
+      using (StreamReader reader = new StreamReader(fileName, Encoding.Default))
       {
         // Читаем первую строку: названия колонок
-        firstLine = sourceCode.ReadLine();
+        firstLine = reader.ReadLine();
         if (firstLine == null)
         {
           System.Windows.Forms.MessageBox.Show(string.Format(Ac.Mui.Localization.GetString("messageNotSameType"), fileName), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -134,7 +134,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         // Считываем остальные строки файла
         string line;
         // Rows are keyed by their first cell, which the header maps to the type-name parameter.
-        while ((line = sourceCode.ReadLine()) != null)
+        while ((line = reader.ReadLine()) != null)
         {
           try
           {

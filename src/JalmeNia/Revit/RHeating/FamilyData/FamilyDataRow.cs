@@ -9,13 +9,13 @@ namespace JalmeNia.Revit.RHeating.FamilyData {
     public class FamilyDataRow {
         string[] dataLine;
         Dictionary<string, int> parameterIndex;
-        bool replace;
+        bool replaceDecimalSeparator;
 
         internal FamilyDataRow(string[] dataLine, Dictionary<string, int> parameterIndex) {
             this.dataLine = dataLine;
             this.parameterIndex = parameterIndex;
             // Decided once per row, so a culture change after construction is not seen.
-            replace = (CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator != ".");
+            replaceDecimalSeparator = (CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator != ".");
         }
         public string this[int key] {
             get {
@@ -30,7 +30,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData {
 
         public double GetAsDouble(string key) {
             string val = dataLine[parameterIndex[key]];
-            if (replace) {
+            if (replaceDecimalSeparator) {
                 // Data uses "." as decimal point; e.g. "12.5" becomes "12,5" under a comma culture
                 // so Parse reads 12.5.
                 val = val.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
