@@ -62,16 +62,16 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       elementBrowser.bidBrowser.GridContextMenu.Items["menuItemDeleteRows"].Visible = true;
       // Custom items go just after the first separator of the grid menu; with no separator the
       // index is 0, so they land at the top.
-      int menuItemCount = GetFirstMenuSeparatorIndex(elementBrowser.BidBrowser.GridContextMenu.Items);
+      int firstMenuSeparatorIndex = GetFirstMenuSeparatorIndex(elementBrowser.BidBrowser.GridContextMenu.Items);
       // Add separator.
-      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(menuItemCount, new ToolStripSeparator());
+      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(firstMenuSeparatorIndex, new ToolStripSeparator());
       // Radiator Parameters
       this.menuItemRadiatorParameters = new ToolStripMenuItem();
       this.menuItemRadiatorParameters.Name = "menuItemRadiatorParameters";
       this.menuItemRadiatorParameters.Size = new System.Drawing.Size(203, 22);
       this.menuItemRadiatorParameters.Text = Ac.Mui.Localization.GetString(menuItemRadiatorParameters.Name);
       this.menuItemRadiatorParameters.Click += new System.EventHandler(miRadiatorParameters_Click);
-      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(menuItemCount + 1, menuItemRadiatorParameters);
+      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(firstMenuSeparatorIndex + 1, menuItemRadiatorParameters);
       // Pressure Drop
       this.menuItemPressureDrop = new ToolStripMenuItem();
       // Inserted at the same index as Radiator Parameters, so this item ends up above it in the
@@ -82,7 +82,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       // The whole pressure-drop submenu starts hidden; its two show items still have click
       // handlers and are enabled or disabled in GridContextMenu_Opening.
       this.menuItemPressureDrop.Visible = false;
-      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(menuItemCount + 1, menuItemPressureDrop);
+      elementBrowser.BidBrowser.GridContextMenu.Items.Insert(firstMenuSeparatorIndex + 1, menuItemPressureDrop);
       // Show Supply Pressure Drop
       this.menuItemShowSupplyDrop = new ToolStripMenuItem();
       this.menuItemShowSupplyDrop.Name = "menuItemShowSupplyDrop";
@@ -273,8 +273,8 @@ namespace JalmeNia.Revit.RHeating.FamilyData
           // including DBNull.
           double supplyAndReturnLinePressureDrop = (double)dataGridViewRow.Cells[GlobalRadiatorParameters.SupplyAndReturnLinePressureDrop_ParameterName].Value;
           double pressureDrop = (double)dataGridViewRow.Cells[GlobalRadiatorParameters.PressureDrop_ParameterName].Value;
-          double kValue = supplyAndReturnLinePressureDrop + pressureDrop;
-          dataGridViewRow.Cells[GlobalRadiatorParameters.TotalPressureDrop_ParameterName].Value = System.Math.Round(kValue, 1);
+          double totalPressureDrop = supplyAndReturnLinePressureDrop + pressureDrop;
+          dataGridViewRow.Cells[GlobalRadiatorParameters.TotalPressureDrop_ParameterName].Value = System.Math.Round(totalPressureDrop, 1);
         }
       }
     }
@@ -474,7 +474,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
               {
                 // Any exception while writing is swallowed inside, so the grid is still updated
                 // when the element was not.
-                SetValuesFromRadaiatorParameter(radiatorParametersRecalculate, elementInfoA);
+                SetValuesFromRadiatorParameters(radiatorParametersRecalculate, elementInfoA);
               }
               //This is key statemen 
               foreach (DataColumn dataColumn in oldDataRow.Table.Columns)
@@ -509,7 +509,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
     /// Writes the recalculated values to the element, looking each parameter up on the element
     /// first and then on its type.
     /// </summary>
-    private static void SetValuesFromRadaiatorParameter(RadiatorParameters rpRecalculate, ElementInfoCS elementInfoA)
+    private static void SetValuesFromRadiatorParameters(RadiatorParameters rpRecalculate, ElementInfoCS elementInfoA)
     {
       try
       {
