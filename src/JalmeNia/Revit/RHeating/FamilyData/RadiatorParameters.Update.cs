@@ -79,7 +79,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 
             foreach (var family in radiators.GroupBy(fi => fi.Symbol.Family.Id))
             {
-                foreach (InserRadiatorData data in GetData(family.First().Symbol, family.Cast<Element>().ToList()))
+                foreach (InsertRadiatorData data in GetData(family.First().Symbol, family.Cast<Element>().ToList()))
                 {
                     FamilyInstance radiator = (FamilyInstance)data.RelatedElement;
                     bool changeType = !JustPower && data.FamilySymbol.Id != radiator.GetTypeId();

@@ -388,9 +388,9 @@ namespace JalmeNia.Revit.RHeating.FamilyData
             if (round) this.Round();
         }
 
-        public static List<InserRadiatorData> GetData(FamilySymbol oFamilySymbol, List<Element> relatedElements)
+        public static List<InsertRadiatorData> GetData(FamilySymbol oFamilySymbol, List<Element> relatedElements)
         {
-            List<InserRadiatorData> inserMaxPowerList = new List<InserRadiatorData>();
+            List<InsertRadiatorData> inserMaxPowerList = new List<InsertRadiatorData>();
             try
             {
                 bool isSelectedOptionFullRoom = true;
@@ -420,7 +420,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                     
                     double roomWidth = 0;
                     int wdi = -1;
-                    List<WidthDtata> wdata = new List<WidthDtata>();
+                    List<WidthData> wdata = new List<WidthData>();
                     if (isSelectedOptionFullRoom)
                     {
                         foreach (var el1 in elements)
@@ -430,14 +430,14 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                             double h = 0;
                             BeamUtils.GetWidthAndHeight(el1.element as FamilyInstance, ref w, ref h);
                             roomWidth += w;
-                            wdata.Add(new WidthDtata(wdi, w));
+                            wdata.Add(new WidthData(wdi, w));
                         }
-                        foreach (WidthDtata widthDtata in wdata)
+                        foreach (WidthData widthData in wdata)
                         {
                             // Each radiator's share of the room is its width over the total width.
                             // For example, widths 600 and 400 give 0.6 and 0.4. If every width is
                             // 0, the division gives NaN.
-                            widthDtata.WidthCoeficient = widthDtata.Width / roomWidth;
+                            widthData.WidthCoeficient = widthData.Width / roomWidth;
                         }
                     }
                     wdi = -1;
@@ -459,10 +459,10 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                             // The first heat load parameter is used only when it is set and
                             // non-zero. Otherwise the second one is tried. A space with neither is
                             // skipped.
-                            double? spaceTemperature = space.GetParameterValueAsDoubleNullable((BuiltInParameter)(-1114253));
-                            if (spaceTemperature.HasValue)
+                            double? designHeatLoad = space.GetParameterValueAsDoubleNullable((BuiltInParameter)(-1114253));
+                            if (designHeatLoad.HasValue)
                             {
-                                double val = spaceTemperature.Value;
+                                double val = designHeatLoad.Value;
                                 if (Math.Abs(val) > 0.001)
                                 {
                                     heatLoss = val;
@@ -538,7 +538,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                             {
                                 continue;
                             }
-                            inserMaxPowerList.Add(new InserRadiatorData(el.element, reccomendedFs, factorTC, recalculatedPower.Value));
+                            inserMaxPowerList.Add(new InsertRadiatorData(el.element, reccomendedFs, factorTC, recalculatedPower.Value));
                         }
                         catch (Exception)
                         {
@@ -548,7 +548,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
             }
             catch (Exception)
             {
-                return new List<InserRadiatorData>();
+                return new List<InsertRadiatorData>();
             }
             return inserMaxPowerList;
         }
@@ -800,18 +800,18 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         /// One sizing result: the radiator element, the chosen type, the factor used and the
         /// corrected output of that type.
         /// </summary>
-        public class InserRadiatorData
+        public class InsertRadiatorData
         {
             public Element RelatedElement;
             public Element FamilySymbol;
             public double FactorTC;
             public double RecalculatedPower;
 
-            public InserRadiatorData()
+            public InsertRadiatorData()
             {
             }
 
-            public InserRadiatorData(Element RelatedElement, Element FamilySymbol, double FactorTC, double RecalculatedPower)
+            public InsertRadiatorData(Element RelatedElement, Element FamilySymbol, double FactorTC, double RecalculatedPower)
             {
                 this.RelatedElement = RelatedElement;
                 this.FamilySymbol = FamilySymbol;
@@ -824,12 +824,12 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         /// The width of one radiator in a room and its share of the room's total width. Index is
         /// its position in the room's element sequence.
         /// </summary>
-        class WidthDtata
+        class WidthData
         {
             public int Index;
             public double Width;
             public double WidthCoeficient;
-            internal WidthDtata(int index, double width)
+            internal WidthData(int index, double width)
             {
                 this.Index = index;
                 this.Width = width;
