@@ -256,7 +256,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 
             // Unlock the read-only columns before writing back. The write-back loop only fills
             // columns whose ReadOnly is false, so without this no calculated result would reach
-            // the grid. They are locked again at 237.
+            // the grid. They are locked again at the end.
             SetReadOnly(false);
 
             RadiatorParameters radiator = new RadiatorParameters();
@@ -367,7 +367,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
 
         private void miRadiatorParameters_Click(object sender, EventArgs e)
         {
-            // This query is deferred. It is enumerated once to collect values and again at 333
+            // This query is deferred. It is enumerated once to collect values and again
             // after the dialog closes. Each selected cell yields its row, so Distinct stops a row
             // with several selected cells from being counted more than once.
             var selectRows = from cell in bidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>()
@@ -393,7 +393,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                 // Detach the single-row recalculation while many cells are written. Otherwise
                 // every assignment below would recalculate its row again.
                 // DataGridView_CellValueChanged2 stays attached, so element write-back still runs.
-                // The handler is attached again at 357.
+                // The handler is attached again after the loop.
                 bidBrowser.DataGridView.CellValueChanged -= DataGridView_CellValueChanged;
                 SetReadOnly(false);
                 foreach (var row in selectRows)
