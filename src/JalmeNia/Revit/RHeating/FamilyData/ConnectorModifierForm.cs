@@ -67,7 +67,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         {
             _uiApp = uiApp;
             var categories = new HashSet<long>();
-            categories.Add((long)BuiltInCategory.OST_MechanicalEquipment);
+            categories.Add(-2001140);
             var selectCategoryModify = new SelectCategoryModify2(uiApp, true);
             selectCategoryModify.CategoryIds = categories;
             if (!elementBrowser2.Init(uiApp, allDocuments, elements, selectedElements, selectCategoryModify, true)) return DialogResult.Cancel;

@@ -49,7 +49,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
       elementBrowser.controler = new ElementInfoControler(GlobalRadiatorParameters.RadiatorsModifyConfigurationDataFile);
       // Restricts the browser to the single built-in category with this id; the true argument to
       // SelectCategoryModify2 is passed as is.
-      HashSet<long> categoryIds = new HashSet<long>(new long[]{(long)BuiltInCategory.OST_MechanicalEquipment});
+      HashSet<long> categoryIds = new HashSet<long>(new long[]{-2001140});
       SelectCategoryModify2 selCat = new SelectCategoryModify2(uiApp, true);
       selCat.CategoryIds = categoryIds;
       // When the browser cannot initialise, the dialog is never shown and Cancel is returned at

@@ -646,7 +646,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
         {
             if (el is FamilyInstance instance && instance.Category != null)
             {
-                if (instance.Category.Id.IntOrLong() == (long)BuiltInCategory.OST_MechanicalEquipment)
+                if (instance.Category.Id.IntOrLong() == -2001140)
                 {
                     Parameter classificationDescription = instance.Symbol.GetParameter(ParameterUtilsAc.GetClassificationDescription());
                     if (classificationDescription == null || classificationDescription.AsString() == JalmeNia.Revit.RHeating.FamilyData.GlobalRadiatorParameters.descriptionRadiators)
