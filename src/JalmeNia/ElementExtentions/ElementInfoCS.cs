@@ -43,7 +43,7 @@ namespace JalmeNia.ElementExtentions {
 			table.Columns.Add("TypeName", typeof(string));
 			table.Columns.Add("Index", typeof(int));
 			table.Columns.Add("Element", typeof(Element));
-			IEnumerable<Element> ordered = sortByName ? elements.OrderBy(GetFamilyTypeName) : (IEnumerable<Element>)elements;
+			IEnumerable<Element> ordered = sortByName ? elements.OrderBy(GetFamilyTypeName) : elements;
 			int index = 0;
 			foreach (Element element in ordered) {
 				table.Rows.Add(GetFamilyTypeName(element), element.Name, index++, element);
@@ -61,7 +61,7 @@ namespace JalmeNia.ElementExtentions {
 		/// whichever points to the space's location point; null when the instance is in none.
 		/// </summary>
 		public static XYZ GetVector2SpaceElement(FamilyInstance familyInstance, bool useRoom) {
-			SpatialElement spatialElement = useRoom ? (SpatialElement)familyInstance.Room : familyInstance.Space;
+			SpatialElement spatialElement = useRoom ? familyInstance.Room : familyInstance.Space;
 			XYZ target = (spatialElement?.Location as LocationPoint)?.Point;
 			XYZ point = (familyInstance.Location as LocationPoint)?.Point;
 			if (target == null || point == null) {
