@@ -9,7 +9,7 @@ namespace JalmeNia.Revit.UnitUtilities
     {
         internal const double Foot = 0.3048;
         internal const double CubicFoot = Foot * Foot * Foot;
-        internal const double Kelvin0 = 273.15;
+        internal const double ZeroCelsiusInKelvin = 273.15;
 
         public static double DUT_METERS_FromApi(this double value) => value * Foot;
 
@@ -19,7 +19,7 @@ namespace JalmeNia.Revit.UnitUtilities
 
         public static double DUT_KILOGRAMS_PER_CUBIC_METER_FromApi(this double value) => value / CubicFoot;
 
-        public static double DUT_CELSIUS_FromApi(this double value) => value - Kelvin0;
+        public static double DUT_CELSIUS_FromApi(this double value) => value - ZeroCelsiusInKelvin;
 
         public static double DUT_WATTS_FromApi(this double value) => value * Foot * Foot;
 

@@ -11,7 +11,7 @@ namespace JalmeNia.Revit.UnitUtilities
 
         public static double DUT_PASCALS_ToApi(this double value) => value * UnitsFromApiConversionExtensionMethods.Foot;
 
-        public static double DUT_CELSIUS_ToApi(this double value) => value + UnitsFromApiConversionExtensionMethods.Kelvin0;
+        public static double DUT_CELSIUS_ToApi(this double value) => value + UnitsFromApiConversionExtensionMethods.ZeroCelsiusInKelvin;
 
         public static double DUT_LITERS_PER_SECOND_ToApi(this double value) => value / 1000 / UnitsFromApiConversionExtensionMethods.CubicFoot;
 
