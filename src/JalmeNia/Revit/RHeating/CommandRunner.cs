@@ -1678,7 +1678,7 @@ namespace JalmeNia.Revit.RHeating
                 GlobalRadiatorParameters.returnDirection = "Обратная";
             }
 
-            Element selectedIrregularElementCheckParameter = null;
+            Element startElement = null;
             JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction evaluationDirection = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Supply;
 
             List<Element> sels = JalmeNia.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
@@ -1692,22 +1692,22 @@ namespace JalmeNia.Revit.RHeating
                     // replaced with the Russian words when the application language is Russian.
                     if (pv.IndexOf(GlobalRadiatorParameters.supplyDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter = e;
+                        startElement = e;
                         evaluationDirection = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Supply;
                     }
                     if (pv.IndexOf(GlobalRadiatorParameters.returnDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter = e;
+                        startElement = e;
                         evaluationDirection = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Return;
                     }
                 }
-                if (selectedIrregularElementCheckParameter != null)
+                if (startElement != null)
                 {
                     break;
                 }
             }
 
-            if (selectedIrregularElementCheckParameter == null)
+            if (startElement == null)
             {
                 MessageBox.Show(Localization.GetString("message3"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -1724,12 +1724,12 @@ namespace JalmeNia.Revit.RHeating
                 JalmeNia.Revit.RHeating.Balance.Balancer balancer = new JalmeNia.Revit.RHeating.Balance.Balancer();
 
                 JalmeNia.Revit.RHeating.Balance.TreeElement tree = balancer.BuildLineTree(
-                    selectedIrregularElementCheckParameter,
+                    startElement,
                     evaluationDirection);
 
                 JalmeNia.Revit.RHeating.Balance.BalancingForm bsf =
                     new JalmeNia.Revit.RHeating.Balance.BalancingForm(
-                        _uiApp, false, selectedIrregularElementCheckParameter.GetParameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM).AsString());
+                        _uiApp, false, startElement.GetParameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM).AsString());
 
                 bsf.Init(tree);
 
@@ -2018,7 +2018,7 @@ namespace JalmeNia.Revit.RHeating
             List<Element> sels = JalmeNia.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
             if (_uiApp != null && _uiApp.ActiveUIDocument != null && sels != null && sels.Count == 1)
             {
-                Element selectedIrregularElementCheckParameter = null;
+                Element startElement = null;
                 JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction evaluationDirection = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Supply;
 
                 foreach (Element e in sels)
@@ -2026,16 +2026,16 @@ namespace JalmeNia.Revit.RHeating
                     var p = e.GetParameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM);
                     if (p != null)
                     {
-                        selectedIrregularElementCheckParameter = e;
+                        startElement = e;
                         evaluationDirection = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Supply;
                     }
-                    if (selectedIrregularElementCheckParameter != null)
+                    if (startElement != null)
                     {
                         break;
                     }
                 }
 
-                if (selectedIrregularElementCheckParameter == null)
+                if (startElement == null)
                 {
                     MessageBox.Show(Localization.GetString("message3"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
@@ -2052,12 +2052,12 @@ namespace JalmeNia.Revit.RHeating
                     JalmeNia.Revit.RHeating.Balance.PlumbingBalancer balancer = new JalmeNia.Revit.RHeating.Balance.PlumbingBalancer();
 
                     JalmeNia.Revit.RHeating.Balance.PlumbingTreeElement tree = balancer.BuildLineTree(
-                        selectedIrregularElementCheckParameter,
+                        startElement,
                         evaluationDirection);
 
                     JalmeNia.Revit.RHeating.Balance.PlumbingBalancingForm bsf =
                         new JalmeNia.Revit.RHeating.Balance.PlumbingBalancingForm(
-                            _uiApp, false, selectedIrregularElementCheckParameter.GetParameter(
+                            _uiApp, false, startElement.GetParameter(
                                 BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM).AsString());
 
                     bsf.Init(tree);
@@ -2301,8 +2301,8 @@ namespace JalmeNia.Revit.RHeating
                 GlobalRadiatorParameters.returnDirection = "Обратная";
             }
 
-            Element selectedIrregularElementCheckParameter1 = null;
-            Element selectedIrregularElementCheckParameter2 = null;
+            Element supplyElement = null;
+            Element returnElement = null;
 
             List<Element> sels = JalmeNia.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
 
@@ -2326,12 +2326,12 @@ namespace JalmeNia.Revit.RHeating
                     var pv = p.AsString();
                     if (pv.IndexOf(GlobalRadiatorParameters.supplyDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter1 = e;
+                        supplyElement = e;
                         counter++;
                     }
                     if (pv.IndexOf(GlobalRadiatorParameters.returnDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter2 = e;
+                        returnElement = e;
                         counter++;
                     }
                     // An element matching both markers is assigned to both roles. continue skips
@@ -2341,13 +2341,13 @@ namespace JalmeNia.Revit.RHeating
                         continue;
                     }
                 }
-                if (selectedIrregularElementCheckParameter1 != null && selectedIrregularElementCheckParameter2 != null)
+                if (supplyElement != null && returnElement != null)
                 {
                     break;
                 }
             }
 
-            if (selectedIrregularElementCheckParameter1 == null || selectedIrregularElementCheckParameter2 == null) 
+            if (supplyElement == null || returnElement == null) 
             {
                 MessageBox.Show(Localization.GetString("message2"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -2363,8 +2363,8 @@ namespace JalmeNia.Revit.RHeating
 
                 JalmeNia.Revit.RHeating.Balance.Balancer balancer = new JalmeNia.Revit.RHeating.Balance.Balancer();
                 balancer.BuildBalancingTrees(
-                    selectedIrregularElementCheckParameter1,
-                    selectedIrregularElementCheckParameter2);
+                    supplyElement,
+                    returnElement);
 
                 // After balancing, derived parameters are recalculated: return tree first, then
                 // supply, with regeneration between them so each pass reads updated values.
@@ -2458,9 +2458,9 @@ namespace JalmeNia.Revit.RHeating
                 GlobalRadiatorParameters.returnDirection = "Обратная";
             }
 
-            Element selectedIrregularElementCheckParameter = null;
+            Element supplyElement = null;
             JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction dir1 = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Supply;
-            Element selectedIrregularElementCheckParameter2 = null;
+            Element returnElement = null;
             JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction dir2 = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Return;
 
             List<Element> sels = JalmeNia.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
@@ -2484,22 +2484,22 @@ namespace JalmeNia.Revit.RHeating
                     var pv = p.AsString();
                     if (pv.IndexOf(GlobalRadiatorParameters.supplyDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter = e;
+                        supplyElement = e;
                         dir1 = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Supply;
                     }
                     if (pv.IndexOf(GlobalRadiatorParameters.returnDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter2 = e;
+                        returnElement = e;
                         dir2 = JalmeNia.Revit.RHeating.Balance.TreeWalkDirection.Direction.Return;
                     }
                 }
-                if (selectedIrregularElementCheckParameter != null && selectedIrregularElementCheckParameter2 != null)
+                if (supplyElement != null && returnElement != null)
                 {
                     break;
                 }
             }
 
-            if (selectedIrregularElementCheckParameter == null || selectedIrregularElementCheckParameter2 == null)
+            if (supplyElement == null || returnElement == null)
             {
                 MessageBox.Show(Localization.GetString("message2"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -2517,10 +2517,10 @@ namespace JalmeNia.Revit.RHeating
                 JalmeNia.Revit.RHeating.Balance.Balancer balancer2 = new JalmeNia.Revit.RHeating.Balance.Balancer();
 
                 var bt1 = balancer.BuildLineTree(
-                    selectedIrregularElementCheckParameter,
+                    supplyElement,
                     dir1);
                 var bt2 = balancer2.BuildLineTree(
-                    selectedIrregularElementCheckParameter2,
+                    returnElement,
                     dir2);
 
                 JalmeNia.Revit.RHeating.Common.CalculationsForSystem cfs = new CalculationsForSystem();
@@ -2562,8 +2562,8 @@ namespace JalmeNia.Revit.RHeating
                 GlobalRadiatorParameters.returnDirection = "Обратная";
             }
 
-            Element selectedIrregularElementCheckParameter1 = null;
-            Element selectedIrregularElementCheckParameter2 = null;
+            Element supplyElement = null;
+            Element returnElement = null;
 
             List<Element> sels = JalmeNia.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
 
@@ -2583,20 +2583,20 @@ namespace JalmeNia.Revit.RHeating
                     var pv = p.AsString();
                     if (pv.IndexOf(GlobalRadiatorParameters.supplyDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter1 = e;
+                        supplyElement = e;
                     }
                     if (pv.IndexOf(GlobalRadiatorParameters.returnDirection) >= 0)
                     {
-                        selectedIrregularElementCheckParameter2 = e;
+                        returnElement = e;
                     }
                 }
-                if (selectedIrregularElementCheckParameter1 != null && selectedIrregularElementCheckParameter2 != null)
+                if (supplyElement != null && returnElement != null)
                 {
                     break;
                 }
             }
 
-            if (selectedIrregularElementCheckParameter1 == null || selectedIrregularElementCheckParameter2 == null)
+            if (supplyElement == null || returnElement == null)
             {
                 MessageBox.Show(Localization.GetString("message2"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -2609,8 +2609,8 @@ namespace JalmeNia.Revit.RHeating
             {
                 JalmeNia.Revit.RHeating.Balance.Balancer balancer = new JalmeNia.Revit.RHeating.Balance.Balancer();
                 balancer.BuildBalancingTrees(
-                    selectedIrregularElementCheckParameter1,
-                    selectedIrregularElementCheckParameter2);
+                    supplyElement,
+                    returnElement);
 
                 var bt9 = balancer.GetBalanceTreeSuply();
                 ZeroBalancingTree2(bt9);
@@ -2623,8 +2623,8 @@ namespace JalmeNia.Revit.RHeating
                 // parameters rather than from the first balancer's cached tree.
                 JalmeNia.Revit.RHeating.Balance.Balancer balancer2 = new JalmeNia.Revit.RHeating.Balance.Balancer();
                 balancer2.BuildBalancingTrees(
-                    selectedIrregularElementCheckParameter1,
-                    selectedIrregularElementCheckParameter2);
+                    supplyElement,
+                    returnElement);
 
                 balancer2.BalanceCircuits();
 
