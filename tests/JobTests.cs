@@ -303,12 +303,12 @@ public class JobTests
         h[R2].LookupParameter("FactorTC").Set(0.0);
         using (new Dialogs().Message("messageRadiatorsUpdated", "Cancel"))
         {
-            h.Runner.RefreshRadiators3(false, "all");
+            h.Runner.RefreshRadiatorPower(false, "all");
         }
         Assert.Equal(0, h.Value(R2, "FactorTC"));
         using (new Dialogs().Message("messageRadiatorsUpdated"))
         {
-            Assert.Equal(Result.Succeeded, h.Runner.RefreshRadiators3(false, "all"));
+            Assert.Equal(Result.Succeeded, h.Runner.RefreshRadiatorPower(false, "all"));
         }
         Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);
     }
@@ -319,14 +319,14 @@ public class JobTests
         var h = new Host();
         using (new Dialogs().Message("messageNoRoomsSelected"))
         {
-            Assert.Equal(Result.Failed, h.Runner.RefreshRadiators3(true, "selected"));
+            Assert.Equal(Result.Failed, h.Runner.RefreshRadiatorPower(true, "selected"));
         }
         h[R1].LookupParameter("FactorTC").Set(0.0);
         h[R2].LookupParameter("FactorTC").Set(0.0);
         h.Select(Bath);
         using (new Dialogs().Message("messageRadiatorsUpdated"))
         {
-            Assert.Equal(Result.Succeeded, h.Runner.RefreshRadiators3(true, "selected"));
+            Assert.Equal(Result.Succeeded, h.Runner.RefreshRadiatorPower(true, "selected"));
         }
         Assert.Equal(0, h.Value(R1, "FactorTC"));
         Assert.Equal(Math.Pow(15 / Math.Log(46.0 / 31) / 49.83, 1.33), h.Value(R2, "FactorTC"), 9);

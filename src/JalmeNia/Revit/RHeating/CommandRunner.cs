@@ -1603,7 +1603,7 @@ namespace JalmeNia.Revit.RHeating
         /// Same as RefreshRadiators, limited to the selected rooms or MEP spaces. With no such
         /// selection, the command does nothing.
         /// </summary>
-        public void RefreshRadiators2()
+        public void RefreshRadiatorsOfSelectedRooms()
         {
             if (_uiApp != null && _uiApp.Application.Language == LanguageType.Russian)
             {
@@ -2139,7 +2139,7 @@ namespace JalmeNia.Revit.RHeating
         /// <param name="onlySelectedSpatialElements">
         ///     Apply only to selected spatial elements
         /// </param>
-        public Result RefreshRadiators3(bool onlySelectedSpatialElements, string commName)
+        public Result RefreshRadiatorPower(bool onlySelectedSpatialElements, string commName)
         {
             if (!DocumentUtils.IsActiveUIDocument(_uiApp, _uiApp.ActiveUIDocument.Document))
             {

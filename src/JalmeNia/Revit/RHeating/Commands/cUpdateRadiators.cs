@@ -35,7 +35,7 @@ namespace JalmeNia.Revit.RHeating.Commands
 				{
 					// True limits the refresh to the current selection, in contrast to the
 					// whole-model command, which passes false.
-					r.RefreshRadiators3(true, Localization.GetString("commandRefreshRadiators2"));
+					r.RefreshRadiatorPower(true, Localization.GetString("commandRefreshRadiators2"));
 					return Result.Succeeded;
 				}
 			}

@@ -34,7 +34,7 @@ namespace JalmeNia.Revit.RHeating.Commands
 				{
 					// False refreshes radiators across the whole model; the localized string is
 					// the label passed to the refresh.
-					r.RefreshRadiators3(false, Localization.GetString("commandRefreshRadiators1"));
+					r.RefreshRadiatorPower(false, Localization.GetString("commandRefreshRadiators1"));
 					return Result.Succeeded;
 				}
 			}
