@@ -300,8 +300,8 @@ namespace JalmeNia.Revit.RHeating
                 return;
             }
 
-            var pipingSystemType = element as Autodesk.Revit.DB.FamilySymbol;
-            if (pipingSystemType == null)
+            var elbowSymbol = element as Autodesk.Revit.DB.FamilySymbol;
+            if (elbowSymbol == null)
             {
                 return;
             }
@@ -416,8 +416,8 @@ namespace JalmeNia.Revit.RHeating
                 return;
             }
 
-            var pipingSystemType = element as Autodesk.Revit.DB.FamilySymbol;
-            if (pipingSystemType == null)
+            var elbowSymbol = element as Autodesk.Revit.DB.FamilySymbol;
+            if (elbowSymbol == null)
             {
                 return;
             }
@@ -536,8 +536,8 @@ namespace JalmeNia.Revit.RHeating
                 return;
             }
 
-            var pipingSystemType = element as Autodesk.Revit.DB.FamilySymbol;
-            if (pipingSystemType == null)
+            var elbowSymbol = element as Autodesk.Revit.DB.FamilySymbol;
+            if (elbowSymbol == null)
             {
                 return;
             }
@@ -687,12 +687,12 @@ namespace JalmeNia.Revit.RHeating
                     pipe2ConnectConnectors = new List<Connector>() { mainConnector };
                 }
 
-                Autodesk.Revit.DB.Plumbing.Pipe pipe2Horizod = null;
+                Autodesk.Revit.DB.Plumbing.Pipe horizontalPipe = null;
                 if (pipe2ConnectConnectors != null && pipe2ConnectConnectors.Count == 1)
                 {
-                    pipe2Horizod = Pipe.Create(_uiApp.ActiveUIDocument.Document, pipeType.Id, levelid, pipe2ConnectConnectors[0], location1);
-                    addedPipes.Add(pipe2Horizod);
-                    pipe2Horizod.SetParameterValue(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, diam);
+                    horizontalPipe = Pipe.Create(_uiApp.ActiveUIDocument.Document, pipeType.Id, levelid, pipe2ConnectConnectors[0], location1);
+                    addedPipes.Add(horizontalPipe);
+                    horizontalPipe.SetParameterValue(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, diam);
                     DocumentRefreshUtils.RegenerateWithRefreshActiveView(_uiApp.ActiveUIDocument);
                 }
 
@@ -708,7 +708,7 @@ namespace JalmeNia.Revit.RHeating
                     tran2.Start();
 
                     var connectors0 = ConnectorUtils.GetConnectorsAtPoint(pipe2Connect, loc2);
-                    var connectors1 = ConnectorUtils.GetConnectorsAtPoint(pipe2Horizod, loc2);
+                    var connectors1 = ConnectorUtils.GetConnectorsAtPoint(horizontalPipe, loc2);
 
                     FittingUtils.NewElbowFitting(_uiApp.ActiveUIDocument.Document, connectors0[0], connectors1[0]);
                     DocumentRefreshUtils.RegenerateWithRefreshActiveView(_uiApp.ActiveUIDocument);
@@ -741,7 +741,7 @@ namespace JalmeNia.Revit.RHeating
                 return;
             }
 
-            List<Element> ltemp = new List<Element>() { radiator };
+            List<Element> radiatorList = new List<Element>() { radiator };
             FamilyInstance fi = radiator;
 
             for (int i = 0; i < pipeAccessories.Count; i++)
@@ -756,7 +756,7 @@ namespace JalmeNia.Revit.RHeating
                 // A single connector of the requested flow direction is expected on the radiator.
                 // With zero or several matches, the branch that reuses an already-mounted
                 // accessory is skipped and a fresh insertion is attempted instead.
-                var connectors = ConnectorUtils.GetConnectors(ltemp, flowDirection);
+                var connectors = ConnectorUtils.GetConnectors(radiatorList, flowDirection);
                 if (connectors != null && connectors.Count == 1)
                 {
                     fiConnectorForFitting = connectors[0];
@@ -775,24 +775,24 @@ namespace JalmeNia.Revit.RHeating
                         {
                             foreach (var item in connectorsRadiatorAccessory)
                             {
-                                var connector2ditcected = item.GetConnectedElements();
+                                var connectedElements = item.GetConnectedElements();
                                 // A null connected-elements list marks the accessory as
                                 // unreadable. The reuse branch is then abandoned without
                                 // returning, so the code falls through to inserting a new
                                 // accessory.
-                                if (connector2ditcected == null)
+                                if (connectedElements == null)
                                 {
                                     connectedElementsMissing = true;
                                     break;
                                 }
 
-                                if (connector2ditcected.Count == 1 && connector2ditcected[0].UniqueId == radiator.UniqueId)
+                                if (connectedElements.Count == 1 && connectedElements[0].UniqueId == radiator.UniqueId)
                                 {
                                     hasFiSupplyConnectorRadiator = true;
                                 }
                                 // A connector with no connected elements is the accessory's open
                                 // end. If several are open, the last one enumerated wins.
-                                if (connector2ditcected.Count == 0)
+                                if (connectedElements.Count == 0)
                                 {
                                     newFiSupplyConnectorFitting = item;
                                 }
@@ -833,7 +833,7 @@ namespace JalmeNia.Revit.RHeating
                 // element.
                 if (!fittingInserted && pipeAccessory != null)
                 {
-                    ltemp.InsertFittingConnectorsWithDirectionVectorOfConnector(pipeAccessory, _uiApp.ActiveUIDocument.Document, flowDirection, FormExitCodes.Single, false, ref fi, ref fiConnectorForFitting, true);
+                    radiatorList.InsertFittingConnectorsWithDirectionVectorOfConnector(pipeAccessory, _uiApp.ActiveUIDocument.Document, flowDirection, FormExitCodes.Single, false, ref fi, ref fiConnectorForFitting, true);
                 }
 
                 // Regeneration is needed so the connector origins and orientations read below
@@ -1126,7 +1126,7 @@ namespace JalmeNia.Revit.RHeating
                 GlobalRadiatorParameters.returnDirection = "Обратная";
             }
 
-            List<ElementInfoCS> spaceDatas = new List<ElementInfoCS>();
+            List<ElementInfoCS> radiators = new List<ElementInfoCS>();
             HashSet<ElementInfoCS> selectedRadiators = new HashSet<ElementInfoCS>();
 
             List<Element> sels = SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
@@ -1152,8 +1152,8 @@ namespace JalmeNia.Revit.RHeating
 
             foreach (Document d in ds)
             {
-                var categories = new FilteredElementCollector(d).OfCategory(BuiltInCategory.OST_MechanicalEquipment).WhereElementIsNotElementType();
-                foreach (Element e in categories)
+                var equipment = new FilteredElementCollector(d).OfCategory(BuiltInCategory.OST_MechanicalEquipment).WhereElementIsNotElementType();
+                foreach (Element e in equipment)
                 {
                     if (e != null && e.Category != null && JalmeNia.Utilities.Extensions.ElementIdExtensions.IntOrLong(e.Category.Id) == (long)BuiltInCategory.OST_MechanicalEquipment && IsRadiator(e))
                     {
@@ -1163,7 +1163,7 @@ namespace JalmeNia.Revit.RHeating
                             eics.ReadOnly = true;
                         }
 
-                        spaceDatas.Add(eics);
+                        radiators.Add(eics);
                         if (noSelectedElements)
                         {
                             selectedRadiators.Add(eics);
@@ -1172,7 +1172,7 @@ namespace JalmeNia.Revit.RHeating
                 }
             }
 
-            if ((spaceDatas == null) || (spaceDatas != null && spaceDatas.Count == 0))
+            if ((radiators == null) || (radiators != null && radiators.Count == 0))
             {
                 MessageBox.Show(Localization.GetString("messageNoRadiators"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -1186,7 +1186,7 @@ namespace JalmeNia.Revit.RHeating
             try
             {
                 ModifyElements modifyElements = new ModifyElements();
-                modifyElements.ShowDialog(_uiApp, ds, spaceDatas, selectedRadiators);
+                modifyElements.ShowDialog(_uiApp, ds, radiators, selectedRadiators);
                 if (modifyElements.DialogResult == DialogResult.OK)
                 {
                     tran.Commit();
@@ -1217,7 +1217,7 @@ namespace JalmeNia.Revit.RHeating
                 GlobalRadiatorParameters.returnDirection = "Обратная";
             }
 
-            List<ElementInfoCS> spaceDatas = new List<ElementInfoCS>();
+            List<ElementInfoCS> radiators = new List<ElementInfoCS>();
             HashSet<Autodesk.Revit.DB.ElementId> elementIds = new HashSet<Autodesk.Revit.DB.ElementId>();
             HashSet<ElementInfoCS> selectedFamilyInstances = new HashSet<ElementInfoCS>();
 
@@ -1238,7 +1238,7 @@ namespace JalmeNia.Revit.RHeating
 
                     ElementInfoCS eic = new ElementInfoCS(e);
 
-                    spaceDatas.Add(eic);
+                    radiators.Add(eic);
                     selectedFamilyInstances.Add(eic);
                 }
                 else
@@ -1262,7 +1262,7 @@ namespace JalmeNia.Revit.RHeating
             try
             {
                 ConnectorModifierForm cmf = new ConnectorModifierForm();
-                cmf.ShowDialog(_uiApp, ds, spaceDatas, selectedFamilyInstances);
+                cmf.ShowDialog(_uiApp, ds, radiators, selectedFamilyInstances);
                 if (cmf.DialogResult == DialogResult.OK)
                 {
                     tran.Commit();
