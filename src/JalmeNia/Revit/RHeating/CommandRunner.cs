@@ -2524,10 +2524,10 @@ namespace JalmeNia.Revit.RHeating
                     dir2);
 
                 JalmeNia.Revit.RHeating.Common.CalculationsForSystem cfs = new CalculationsForSystem();
-                cfs.DeleteBalanceDataFunctions(bt1);
+                cfs.DeleteBalanceData(bt1);
 
                 JalmeNia.Revit.RHeating.Common.CalculationsForSystem cfs2 = new CalculationsForSystem();
-                cfs2.DeleteBalanceDataFunctions(bt2);
+                cfs2.DeleteBalanceData(bt2);
 
                 Progress.Hide();
                 if (MessageBox.Show(Localization.GetString("messageBalancingDataDeleteConfirm"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)

@@ -44,16 +44,16 @@ namespace JalmeNia.Revit.RHeating.Common
         {
             if (element != null)
             {
-                Balance.Balancer functionCalculator = new Balance.Balancer();
-                Balance.TreeElement func = functionCalculator.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Supply));
-                functionCalculator.CalculateSupplyLine(func, false);
+                Balance.Balancer balancer = new Balance.Balancer();
+                Balance.TreeElement line = balancer.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Supply));
+                balancer.CalculateSupplyLine(line, false);
 
-                Parameter functionParameter = func.Element.GetParameter(FamilyData.GlobalRadiatorParameters.SupplyLinePressureDrop_ParameterName);
-                if (functionParameter != null && !functionParameter.IsReadOnly && functionParameter.StorageType == StorageType.Double)
+                Parameter dropParameter = line.Element.GetParameter(FamilyData.GlobalRadiatorParameters.SupplyLinePressureDrop_ParameterName);
+                if (dropParameter != null && !dropParameter.IsReadOnly && dropParameter.StorageType == StorageType.Double)
                 {
                     try
                     {
-                        functionParameter.Set(func.TotalLineDrop);
+                        dropParameter.Set(line.TotalLineDrop);
                     }
                     catch
                     {
@@ -72,16 +72,16 @@ namespace JalmeNia.Revit.RHeating.Common
         {
             if (element != null)
             {
-                Balance.Balancer functionCalculator = new Balance.Balancer();
-                Balance.TreeElement func = functionCalculator.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Return));
-                functionCalculator.CalculateReturnLine(func, false);
+                Balance.Balancer balancer = new Balance.Balancer();
+                Balance.TreeElement line = balancer.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Return));
+                balancer.CalculateReturnLine(line, false);
 
-                Parameter functionParameter = func.Element.GetParameter(FamilyData.GlobalRadiatorParameters.ReturnLinePressureDrop_ParameterName);
-                if (functionParameter != null && !functionParameter.IsReadOnly && functionParameter.StorageType == StorageType.Double)
+                Parameter dropParameter = line.Element.GetParameter(FamilyData.GlobalRadiatorParameters.ReturnLinePressureDrop_ParameterName);
+                if (dropParameter != null && !dropParameter.IsReadOnly && dropParameter.StorageType == StorageType.Double)
                 {
                     try
                     {
-                        functionParameter.Set(func.TotalLineDrop);
+                        dropParameter.Set(line.TotalLineDrop);
                     }
                     catch
                     {
@@ -99,21 +99,21 @@ namespace JalmeNia.Revit.RHeating.Common
         {
             if (element != null)
             {
-                Balance.Balancer functionCalculator = new Balance.Balancer();
-                Balance.TreeElement funcS = functionCalculator.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Supply));
-                Balance.TreeElement funcR = functionCalculator.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Return));
+                Balance.Balancer balancer = new Balance.Balancer();
+                Balance.TreeElement supplyLine = balancer.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Supply));
+                Balance.TreeElement returnLine = balancer.BuildLine(element, new Balance.TreeWalkDirection(Balance.TreeWalkDirection.Direction.Return));
 
-                functionCalculator.CalculateSupplyLine(funcS, false);
-                functionCalculator.CalculateReturnLine(funcR, false);
+                balancer.CalculateSupplyLine(supplyLine, false);
+                balancer.CalculateReturnLine(returnLine, false);
 
                 // Written on the supply tree's element, which is where the total pressure drop
                 // step later reads it.
-                Parameter functionParameter = funcS.Element.GetParameter(FamilyData.GlobalRadiatorParameters.SupplyAndReturnLinePressureDrop_ParameterName);
-                if (functionParameter != null && !functionParameter.IsReadOnly && functionParameter.StorageType == StorageType.Double)
+                Parameter dropParameter = supplyLine.Element.GetParameter(FamilyData.GlobalRadiatorParameters.SupplyAndReturnLinePressureDrop_ParameterName);
+                if (dropParameter != null && !dropParameter.IsReadOnly && dropParameter.StorageType == StorageType.Double)
                 {
                     try
                     {
-                        functionParameter.Set(funcS.TotalLineDrop + funcR.TotalLineDrop);
+                        dropParameter.Set(supplyLine.TotalLineDrop + returnLine.TotalLineDrop);
                     }
                     catch
                     {
@@ -162,7 +162,7 @@ namespace JalmeNia.Revit.RHeating.Common
         {
             if (element != null)
             {
-                Parameter suuplyAndReturn = element.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
+                Parameter pressureDropB = element.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
                 Parameter flow= element.GetParameter(FamilyData.GlobalRadiatorParameters.Flow_ParameterName);
                 Parameter helpFlow= element.GetParameter(FamilyData.GlobalRadiatorParameters.helpFlow_ParameterName);
                 Parameter userMode= element.GetParameter(FamilyData.GlobalRadiatorParameters.IntegratedData_ParameterName);
@@ -177,7 +177,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 {
                     // Values not found on the instance are taken from its type, while kv is looked
                     // up on the instance again so the result is never written to the type.
-                    if (suuplyAndReturn == null) suuplyAndReturn = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
+                    if (pressureDropB == null) pressureDropB = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
                     if (flow == null) flow = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.Flow_ParameterName);
                     if (helpFlow == null) helpFlow = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.helpFlow_ParameterName);
                     if (userMode == null) userMode = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.IntegratedData_ParameterName);
@@ -189,7 +189,7 @@ namespace JalmeNia.Revit.RHeating.Common
                 }
 
 
-                if (kvValue != null && flow != null && helpFlow != null  && suuplyAndReturn != null &&  PressureDropV!=null && helpPressure != null)
+                if (kvValue != null && flow != null && helpFlow != null  && pressureDropB != null &&  PressureDropV!=null && helpPressure != null)
                 {
 
                     try
@@ -201,7 +201,7 @@ namespace JalmeNia.Revit.RHeating.Common
                         {
                             // A positive drop keeps the square root argument from being zero or
                             // negative and the division from producing infinity or NaN.
-                            if (suuplyAndReturn.AsDouble() > 0)
+                            if (pressureDropB.AsDouble() > 0)
                             {
                                 double PressureDrop = PressureDropV.AsDouble();
                                 if (userMode.AsInteger() == 1)
@@ -213,15 +213,15 @@ namespace JalmeNia.Revit.RHeating.Common
                                 // gives the pressure term, for example flow 0.1 and factor 1 give
                                 // 0.36, and 5000 over factor 1 gives 0.05, so kv is 0.36 / 0.2236,
                                 // about 1.61.
-                                value = ((flow.AsDouble() * 3.6) / helpFlow.AsDouble()) / System.Math.Sqrt((suuplyAndReturn.AsDouble()+ PressureDrop) / helpPressure.AsDouble() / 100000);
+                                value = ((flow.AsDouble() * 3.6) / helpFlow.AsDouble()) / System.Math.Sqrt((pressureDropB.AsDouble()+ PressureDrop) / helpPressure.AsDouble() / 100000);
                             }
                         }
                         else
                         {
-                            if (suuplyAndReturn.AsDouble() > 0)
+                            if (pressureDropB.AsDouble() > 0)
                             {
 
-                                value = ((flow.AsDouble() * 3.6) / helpFlow.AsDouble()) / System.Math.Sqrt((suuplyAndReturn.AsDouble() + PressureDropV.AsDouble()) / helpPressure.AsDouble() / 100000);
+                                value = ((flow.AsDouble() * 3.6) / helpFlow.AsDouble()) / System.Math.Sqrt((pressureDropB.AsDouble() + PressureDropV.AsDouble()) / helpPressure.AsDouble() / 100000);
                             }
                         }
                         if (!kvValue.IsReadOnly)
@@ -243,31 +243,31 @@ namespace JalmeNia.Revit.RHeating.Common
         /// Clears balancing data on this tree node and every node below it, depth first; nodes
         /// without an element are passed over but their children are still visited.
         /// </summary>
-        public void DeleteBalanceDataFunctions(Balance.TreeElement e)
+        public void DeleteBalanceData(Balance.TreeElement e)
         {
 
             Element element = e.Element;
             if (element != null)
             {
-                DeleteBalanceDataFunctions(element);
+                DeleteBalanceData(element);
             }
 
 
             foreach (Balance.TreeElement te in e.Childs)
             {
-                DeleteBalanceDataFunctions(te);
+                DeleteBalanceData(te);
             }
         }
 
         /// <summary>
         /// Resets the balanced flag and all written drops and kv to 0 on one element.
         /// </summary>
-        public void DeleteBalanceDataFunctions(Element element)
+        public void DeleteBalanceData(Element element)
         {
 
             if (element != null)
             {
-                Parameter functionPArameter = element.GetParameter(FamilyData.GlobalRadiatorParameters.Balanced_ParameterName);
+                Parameter balancedParameter = element.GetParameter(FamilyData.GlobalRadiatorParameters.Balanced_ParameterName);
                 Parameter pressureDropB = element.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
 
                 Parameter kvValue = element.GetParameter(FamilyData.GlobalRadiatorParameters.kvValue_ParameterName);
@@ -284,8 +284,8 @@ namespace JalmeNia.Revit.RHeating.Common
                 // instance is reset there and the type is changed only as a last resort.
                 if (instance != null)
                 {
-                    if (functionPArameter == null)
-                        functionPArameter = instance.GetParameter(FamilyData.GlobalRadiatorParameters.Balanced_ParameterName);
+                    if (balancedParameter == null)
+                        balancedParameter = instance.GetParameter(FamilyData.GlobalRadiatorParameters.Balanced_ParameterName);
 
                     if (pressureDropB == null)
                         pressureDropB = instance.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
@@ -307,8 +307,8 @@ namespace JalmeNia.Revit.RHeating.Common
 
                     if (instance.Symbol != null)
                     {
-                        if (functionPArameter == null)
-                            functionPArameter = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.Balanced_ParameterName);
+                        if (balancedParameter == null)
+                            balancedParameter = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.Balanced_ParameterName);
 
                         if (pressureDropB == null)
                             pressureDropB = instance.Symbol.GetParameter(FamilyData.GlobalRadiatorParameters.PressureDropB_ParameterName);
@@ -333,11 +333,11 @@ namespace JalmeNia.Revit.RHeating.Common
 
                 // Each reset is tried on its own, so one failing parameter does not stop the rest
                 // from being cleared.
-                if (functionPArameter != null && !functionPArameter.IsReadOnly)
+                if (balancedParameter != null && !balancedParameter.IsReadOnly)
                 {
                     try
                     {
-                        functionPArameter.Set(0);
+                        balancedParameter.Set(0);
                     }
                     catch
                     {
