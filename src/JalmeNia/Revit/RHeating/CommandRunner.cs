@@ -424,7 +424,7 @@ namespace JalmeNia.Revit.RHeating
 
 
             XYZ basisz = XYZ.BasisZ * (-1);
-            Level level = LevelUtils.GetLevel((Element)radiator);
+            Level level = LevelUtils.GetLevel(radiator);
             double dTopElevation = level.Elevation + dElevation;
             ElementId levelid = level.Id;
 
@@ -513,7 +513,7 @@ namespace JalmeNia.Revit.RHeating
                 var connectors0 = ConnectorUtils.GetConnectorsAtPoint(p1, loc2);
                 var connectors1 = ConnectorUtils.GetConnectorsAtPoint(p2, loc2);
 
-                Element fitting = _uiApp.ActiveUIDocument.Document.Create.NewElbowFitting(connectors0[0], connectors1[0]);
+                _uiApp.ActiveUIDocument.Document.Create.NewElbowFitting(connectors0[0], connectors1[0]);
                 DocumentRefreshUtils.RegenerateWithRefreshActiveView(_uiApp.ActiveUIDocument);
 
                 tran2.Commit();
@@ -840,9 +840,7 @@ namespace JalmeNia.Revit.RHeating
                 // reflect the freshly inserted accessory.
                 DocumentRefreshUtils.RegenerateWithRefreshActiveView(_uiApp);
 
-                ConnectorManager conMng = fi.MEPModel.ConnectorManager;
-                ConnectorSet conns = conMng.Connectors;
-                var connectors1 = ConnectorUtils.GetConnectors(conns);
+                var connectors1 = ConnectorUtils.GetConnectors(fi.MEPModel.ConnectorManager.Connectors);
                 // Rotation logic only applies to two-connector accessories. For any other count
                 // conn1 stays null, so the final pass draws no pipes.
                 if (connectors1.Count == 2)
@@ -1042,8 +1040,7 @@ namespace JalmeNia.Revit.RHeating
                 tran = new Transaction(_uiApp.ActiveUIDocument.Document);
                 tran.Start(Localization.GetString("commandBalanceSystem"));
 
-                SharedParametersCreator sharedParametersCreator = new SharedParametersCreator(_uiApp);
-                sharedParametersCreator.CreateParameters();
+                new SharedParametersCreator(_uiApp).CreateParameters();
 
                 tran.Commit();
             }
@@ -1218,7 +1215,6 @@ namespace JalmeNia.Revit.RHeating
             }
 
             List<ElementInfoCS> radiators = new List<ElementInfoCS>();
-            HashSet<Autodesk.Revit.DB.ElementId> elementIds = new HashSet<Autodesk.Revit.DB.ElementId>();
             HashSet<ElementInfoCS> selectedFamilyInstances = new HashSet<ElementInfoCS>();
 
             List<Element> sels = SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
@@ -1845,8 +1841,6 @@ namespace JalmeNia.Revit.RHeating
         /// </summary>
         private Connector GetConnector(Connector conn1)
         {
-            Connector conn = conn1;
-
             try
             {
                 XYZ basisz = XYZ.BasisZ * (-1);
@@ -1863,8 +1857,6 @@ namespace JalmeNia.Revit.RHeating
                         {
                             foreach (var connector in connectors)
                             {
-                                XYZ location2 = connector.Origin;
-
                                 // Only downward-facing accessory connectors qualify. An accessory
                                 // connector pointing sideways or up is skipped even when it is the
                                 // only free one.
@@ -1883,7 +1875,7 @@ namespace JalmeNia.Revit.RHeating
             {
             }
 
-            return conn;
+            return conn1;
         }
 
         /// <summary>
@@ -1916,7 +1908,7 @@ namespace JalmeNia.Revit.RHeating
 
             // Only converted elements that are actually pipes are kept. Ids that no longer resolve
             // drop out.
-            List<Autodesk.Revit.DB.Plumbing.Pipe> pipes = pipesId.Select(itm1 => new { itm = _uiApp.ActiveUIDocument.Document.GetElement(itm1), Id = itm1 }).Select(a => new { a, pipe = a.itm as Autodesk.Revit.DB.Plumbing.Pipe }).Where(a => a.pipe != null).Select(a => a.pipe).ToList();
+            List<Autodesk.Revit.DB.Plumbing.Pipe> pipes = pipesId.Select(id => _uiApp.ActiveUIDocument.Document.GetElement(id) as Autodesk.Revit.DB.Plumbing.Pipe).Where(pipe => pipe != null).ToList();
 
             foreach(var pipe in pipes)
             {
@@ -2372,13 +2364,11 @@ namespace JalmeNia.Revit.RHeating
 
                 _uiApp.ActiveUIDocument.Document.Regenerate();
 
-                var btr1 = balancer.GetBalanceTreeReturn();
-                CalculateParameters(btr1);
+                CalculateParameters(balancer.GetBalanceTreeReturn());
 
                 _uiApp.ActiveUIDocument.Document.Regenerate();
 
-                var bts1 = balancer.GetBalanceTreeSuply();
-                CalculateParameters(bts1);
+                CalculateParameters(balancer.GetBalanceTreeSuply());
 
                 _uiApp.ActiveUIDocument.Document.Regenerate();
 
@@ -2523,11 +2513,9 @@ namespace JalmeNia.Revit.RHeating
                     returnElement,
                     dir2);
 
-                JalmeNia.Revit.RHeating.Common.CalculationsForSystem cfs = new CalculationsForSystem();
-                cfs.DeleteBalanceData(bt1);
+                new CalculationsForSystem().DeleteBalanceData(bt1);
 
-                JalmeNia.Revit.RHeating.Common.CalculationsForSystem cfs2 = new CalculationsForSystem();
-                cfs2.DeleteBalanceData(bt2);
+                new CalculationsForSystem().DeleteBalanceData(bt2);
 
                 Progress.Hide();
                 if (MessageBox.Show(Localization.GetString("messageBalancingDataDeleteConfirm"), ConfigAppDomain.GetComponentName(), MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
@@ -2612,10 +2600,8 @@ namespace JalmeNia.Revit.RHeating
                     supplyElement,
                     returnElement);
 
-                var bt9 = balancer.GetBalanceTreeSuply();
-                ZeroBalancingTree2(bt9);
-                bt9 = balancer.GetBalanceTreeReturn();
-                ZeroBalancingTree2(bt9);
+                ZeroBalancingTree2(balancer.GetBalanceTreeSuply());
+                ZeroBalancingTree2(balancer.GetBalanceTreeReturn());
 
                 _uiApp.ActiveUIDocument.Document.Regenerate();
 
@@ -2678,12 +2664,9 @@ namespace JalmeNia.Revit.RHeating
 
             var p = e.Element.GetParameter(GlobalRadiatorParameters.PressureDropB_ParameterName);
 
-            var balancedParameter = e.Element.GetParameter(GlobalRadiatorParameters.Balanced_ParameterName);
-
             if (p != null)
             {
-                JalmeNia.Revit.RHeating.Common.CalculationsForSystem cfs = new JalmeNia.Revit.RHeating.Common.CalculationsForSystem(e.Element);
-                cfs.CalculateParameters();
+                new CalculationsForSystem(e.Element).CalculateParameters();
             }
 
             foreach (var item in e.Childs)

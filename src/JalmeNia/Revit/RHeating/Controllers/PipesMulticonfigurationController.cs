@@ -32,9 +32,7 @@ namespace JalmeNia.Revit.RHeating.Controllers
                 // currently shows.
                 _formRuleParameterSetSet.RefreshSets();
 
-                var rpss=_formRuleParameterSetSet.RuleParameterSetSet;
-
-                UpdateXml(rpss, true, newName, true);
+                UpdateXml(_formRuleParameterSetSet.RuleParameterSetSet, true, newName, true);
 
                return true;
             }

@@ -69,8 +69,7 @@ namespace JalmeNia.Revit.RHeating.Menu
             pushButton5.Items.Add(new Separator());
             pushButton5.Items.Add(new Command(typeof(CommandFamilyData).FullName, Ac.Mui.Localization.GetString("commandEditRadiatorData"), dllPath, typeof(CommandFamilyData).FullName, null));
             pushButton5.Items.Add(new Separator());
-            Command c = new Command(typeof(cInsertElements).FullName, Ac.Mui.Localization.GetString("commandInsertElements"), dllPath, typeof(cInsertElements).FullName, null);
-            pushButton5.Items.Add(c);
+            pushButton5.Items.Add(new Command(typeof(cInsertElements).FullName, Ac.Mui.Localization.GetString("commandInsertElements"), dllPath, typeof(cInsertElements).FullName, null));
             pushButton5.Items.Add(new Separator());
             pushButton5.Items.Add(new Command(typeof(CommandModifyElements).FullName, Ac.Mui.Localization.GetString("commandModifyElements"), dllPath, typeof(CommandModifyElements).FullName, null));
             pushButton5.Items.Add(new Command(typeof(CommandModifyConnectors).FullName, Ac.Mui.Localization.GetString("commandModifyConnectors"), dllPath, typeof(CommandModifyConnectors).FullName, null));
@@ -155,9 +154,7 @@ namespace JalmeNia.Revit.RHeating.Menu
         /// </summary>
         internal static bool CheckApplication(UIControlledApplication application)
         {
-            Autodesk.Revit.ApplicationServices.ProductType productType = application.ControlledApplication.Product;
-
-            return CheckApplication(productType);
+            return CheckApplication(application.ControlledApplication.Product);
         }
         /// <summary>
         /// Check if the product type supports the menu
