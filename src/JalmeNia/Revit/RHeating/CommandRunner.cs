@@ -280,9 +280,9 @@ namespace JalmeNia.Revit.RHeating
             DataTable dt3 = dt.Copy(); dt3.TableName = "PipeAccessoriesReturn1";
             ds.Tables.Add(dt3);
 
-            var dt5 = ElementExtentions.ElementInfoCS.GetElementsData(new FilteredElementCollector(_uiApp.ActiveUIDocument.Document).OfClass(typeof(PipeType)).WhereElementIsElementType().ToList(), false);
-            dt5.TableName = "PipeType";
-            ds.Tables.Add(dt5);
+            var pipeTypes = ElementExtentions.ElementInfoCS.GetElementsData(new FilteredElementCollector(_uiApp.ActiveUIDocument.Document).OfClass(typeof(PipeType)).WhereElementIsElementType().ToList(), false);
+            pipeTypes.TableName = "PipeType";
+            ds.Tables.Add(pipeTypes);
 
             return ds;
         }
@@ -934,36 +934,35 @@ namespace JalmeNia.Revit.RHeating
         /// </summary>
         private void InsertPipes2RadiatorPipe(FamilyInstance radiator, RuleParameterSetSet rps, ref List<Pipe> addedPipes)
         {
-            List<FamilySymbol> supplyPipeAccessories = new List<FamilySymbol>();
-            // The list named for supply is filled from the return group, and the list named for
-            // return is filled from the supply group. Out and In below receive them in that
-            // crossed order.
-            var supplyRps = GlobalConstantsHeating.AddPipes2BottomConnectors_RuleParameterSetSet.GetRuleParameterSet(GlobalConstantsHeating.PipesConfigurationGroup_Return);
-            foreach (var item in supplyRps.RuleParameters)
+            List<FamilySymbol> returnPipeAccessories = new List<FamilySymbol>();
+            // The return group's accessories go on the radiator's outlet (Out) connector and the
+            // supply group's on its inlet (In).
+            var returnRps = GlobalConstantsHeating.AddPipes2BottomConnectors_RuleParameterSetSet.GetRuleParameterSet(GlobalConstantsHeating.PipesConfigurationGroup_Return);
+            foreach (var item in returnRps.RuleParameters)
             {
                 // Parameter names are matched by their 21-character prefix, so both the base name
                 // and the suffixed "...1" slot are picked up. Slots set to the "none" row resolve
                 // to something other than a FamilySymbol and are dropped.
                 if (item.Name.Length >= 21 && item.Name.Substring(0, 21) == "PipeAccessoriesReturn")
                 {
-                    var fitting = supplyRps.GetValueObject(item.Name) as FamilySymbol;
-                    if (fitting != null)
-                    {
-                        supplyPipeAccessories.Add(fitting);
-                    }
-                }
-            }
-
-            List<FamilySymbol> returnPipeAccessories = new List<FamilySymbol>();
-            var returnRps = GlobalConstantsHeating.AddPipes2BottomConnectors_RuleParameterSetSet.GetRuleParameterSet(GlobalConstantsHeating.PipesConfigurationGroup_Supply);
-            foreach (var item in returnRps.RuleParameters)
-            {
-                if (item.Name.Length >= 21 && item.Name.Substring(0, 21) == "PipeAccessoriesSupply")
-                {
                     var fitting = returnRps.GetValueObject(item.Name) as FamilySymbol;
                     if (fitting != null)
                     {
                         returnPipeAccessories.Add(fitting);
+                    }
+                }
+            }
+
+            List<FamilySymbol> supplyPipeAccessories = new List<FamilySymbol>();
+            var supplyRps = GlobalConstantsHeating.AddPipes2BottomConnectors_RuleParameterSetSet.GetRuleParameterSet(GlobalConstantsHeating.PipesConfigurationGroup_Supply);
+            foreach (var item in supplyRps.RuleParameters)
+            {
+                if (item.Name.Length >= 21 && item.Name.Substring(0, 21) == "PipeAccessoriesSupply")
+                {
+                    var fitting = supplyRps.GetValueObject(item.Name) as FamilySymbol;
+                    if (fitting != null)
+                    {
+                        supplyPipeAccessories.Add(fitting);
                     }
                 }
             }
@@ -976,8 +975,8 @@ namespace JalmeNia.Revit.RHeating
             {
                 // Out is processed before In. The second call sees the first call's accessories
                 // and pipes already in the document.
-                InsertPipes2RadiatorPipe(radiator, supplyPipeAccessories, FlowDirectionType.Out, ref addedPipes, rps);
-                InsertPipes2RadiatorPipe(radiator, returnPipeAccessories, FlowDirectionType.In, ref addedPipes, rps);
+                InsertPipes2RadiatorPipe(radiator, returnPipeAccessories, FlowDirectionType.Out, ref addedPipes, rps);
+                InsertPipes2RadiatorPipe(radiator, supplyPipeAccessories, FlowDirectionType.In, ref addedPipes, rps);
                 tran.Commit();
             }
             catch (Exception)
