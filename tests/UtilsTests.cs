@@ -56,7 +56,7 @@ public class UtilsTests
         var flow = e.AddParameter("Flow", StorageType.Double, 0.0, false, SpecTypeId.Flow, unitTypeId: UnitTypeId.CubicMetersPerHour);
         var length = e.AddParameter("Length", StorageType.Double, 0.0, false, SpecTypeId.Length);
         var factor = e.AddParameter("Factor", StorageType.Double, 0.0);
-        Assert.Equal(3.6, 1.0.DUT_LITERS_PER_SECOND_To_Parameter_Dut(flow), 9);
+        Assert.Equal(3.6, 1.0.Parameter_Dut_To_DUT_LITERS_PER_SECOND(flow), 9);
         Assert.Equal(1.0.DUT_LITERS_PER_SECOND_ToApi(), 3.6.Parameter_DUT_ToApi(flow), 12);
         Assert.Equal(1.0, 304.8.Parameter_DUT_ToApi(length), 12);
         Assert.Equal(0.5, 0.5.Parameter_DUT_ToApi(factor));

@@ -2213,7 +2213,7 @@ namespace JalmeNia.Revit.RHeating
             try
             {
                 string libraryLocation = LibraryUtilities.GetLibraryLocation(_uiApp.ActiveUIDocument.Document.DisplayUnitSystem, LibraryUtilities.GetInstalledLibraryLocation(CurrentComponent.InstalledComponent?.LibraryLocation));
-                Result res = new InsertElements(_uiApp, _transactionName, libraryLocation).InsertRadiators();
+                Result res = new InsertElements(_uiApp, _transactionName, libraryLocation).ElementParametersInsert();
 
                 if (res == Result.Succeeded)
                 {

@@ -42,7 +42,7 @@ namespace JalmeNia.Revit.UnitUtilities
         /// <summary>
         /// A flow in litres per second expressed in the parameter's display unit.
         /// </summary>
-        public static double DUT_LITERS_PER_SECOND_To_Parameter_Dut(this double value, Parameter parameter)
+        public static double Parameter_Dut_To_DUT_LITERS_PER_SECOND(this double value, Parameter parameter)
         {
             return value.DUT_LITERS_PER_SECOND_ToApi().Parameter_DUT_FromApi(parameter);
         }

@@ -572,7 +572,7 @@ namespace JalmeNia.Revit.RHeating.FamilyData
                     if (powerCalculatedP != null && flowP != null)
                     {
                         result = GetPowerCalculated().Parameter_Dut_To_DUT_WATTS(powerCalculatedP) / (1.163 * (GetTs() - GetTr())) / 3600;
-                        result = result.DUT_LITERS_PER_SECOND_To_Parameter_Dut(flowP);
+                        result = result.Parameter_Dut_To_DUT_LITERS_PER_SECOND(flowP);
                     }
                     SetValue(GlobalRadiatorParameters.Flow_ParameterName, result);
                 }

@@ -28,7 +28,7 @@ namespace JalmeNia.Revit.Extentions.VB.InsertElements
             _libraryLocation = libraryLocation;
         }
 
-        public Result InsertRadiators()
+        public Result ElementParametersInsert()
         {
             Document doc = _uiApp.ActiveUIDocument.Document;
             List<string> families = Directory.Exists(_libraryLocation) ? Directory.GetFiles(_libraryLocation, "*.rfa").OrderBy(f => f).ToList() : new List<string>();
