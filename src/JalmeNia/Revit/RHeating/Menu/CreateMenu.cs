@@ -41,7 +41,7 @@ namespace JalmeNia.Revit.RHeating.Menu
             string dllPath = Assembly.GetExecutingAssembly().Location;
             Ac.Revit.Menu.Panel panel = new Ac.Revit.Menu.Panel(panelId, panelName);
             
-            DropDownButton pushButton5 = new DropDownButton(panelId, panelName);
+            DropDownButton dropDownButton = new DropDownButton(panelId, panelName);
             bool ifUpdateRequired = false;
             string updateUrl = "";
             if (InitializedFromRevitStartUp)
@@ -61,37 +61,37 @@ namespace JalmeNia.Revit.RHeating.Menu
                 commandUpdate.UpdateUrl = updateUrl;
             }
             // Main button image depends on the update result, so it follows the version check.
-            CurrentComponent.SetBitmapForMainButton(pushButton5, ifUpdateRequired);
-            panel.Items.Add(pushButton5);
+            CurrentComponent.SetBitmapForMainButton(dropDownButton, ifUpdateRequired);
+            panel.Items.Add(dropDownButton);
             // Application data and parameter file are prepared before any command is added.
             RHeatingInitialization();
-            pushButton5.Items.Add(new Command(typeof(CommandCreateSharedParameters).FullName, Ac.Mui.Localization.GetString("commandCreateSharedParameters"), dllPath, typeof(CommandCreateSharedParameters).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(CommandFamilyData).FullName, Ac.Mui.Localization.GetString("commandEditRadiatorData"), dllPath, typeof(CommandFamilyData).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(cInsertElements).FullName, Ac.Mui.Localization.GetString("commandInsertElements"), dllPath, typeof(cInsertElements).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(CommandModifyElements).FullName, Ac.Mui.Localization.GetString("commandModifyElements"), dllPath, typeof(CommandModifyElements).FullName, null));
-            pushButton5.Items.Add(new Command(typeof(CommandModifyConnectors).FullName, Ac.Mui.Localization.GetString("commandModifyConnectors"), dllPath, typeof(CommandModifyConnectors).FullName, null));
-            pushButton5.Items.Add(new Command(typeof(CommandAddPipes2BottomConnectors).FullName, Ac.Mui.Localization.GetString("commandAddPipes2BottomConnectors"), dllPath, typeof(CommandAddPipes2BottomConnectors).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(CommandBalanceSystem).FullName, Ac.Mui.Localization.GetString("commandBalanceSystem"), dllPath, typeof(CommandBalanceSystem).FullName, null));
-            pushButton5.Items.Add(new Command(typeof(CommandDeleteBalanceData).FullName, Ac.Mui.Localization.GetString("commandDeleteBalanceData"), dllPath, typeof(CommandDeleteBalanceData).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(CommandRefreshRadiators).FullName, Ac.Mui.Localization.GetString("commandRefreshRadiators"), dllPath, typeof(CommandRefreshRadiators).FullName, null));
-            pushButton5.Items.Add(new Command(typeof(cUpdateRadiatorsAll).FullName, Ac.Mui.Localization.GetString("commandRefreshRadiators1"), dllPath, typeof(cUpdateRadiatorsAll).FullName, null));
-            pushButton5.Items.Add(new Command(typeof(cUpdateRadiators).FullName, Ac.Mui.Localization.GetString("commandRefreshRadiators2"), dllPath, typeof(cUpdateRadiators).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(CommandShowSystemElements).FullName, Ac.Mui.Localization.GetString("commandShowSystemElements"), dllPath, typeof(CommandShowSystemElements).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(CommandProjectFamilyBrowser).FullName, Ac.Mui.Localization.GetString("commandProjectFamilyBrowser"), dllPath, typeof(CommandProjectFamilyBrowser).FullName, null));
-            pushButton5.Items.Add(new Separator());
-            pushButton5.Items.Add(new Command(typeof(EHelpWeb).FullName, Ac.Mui.Localization.GetString("commandHelp"), dllPath, typeof(EHelpWeb).FullName, Resources.icon_16x16_Help));
-            pushButton5.Items.Add(new Command(typeof(About).FullName, Ac.Mui.Localization.GetString("commandAbout"), dllPath, typeof(About).FullName, Resources.icon_16x16_about1));
+            dropDownButton.Items.Add(new Command(typeof(CommandCreateSharedParameters).FullName, Ac.Mui.Localization.GetString("commandCreateSharedParameters"), dllPath, typeof(CommandCreateSharedParameters).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(CommandFamilyData).FullName, Ac.Mui.Localization.GetString("commandEditRadiatorData"), dllPath, typeof(CommandFamilyData).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(cInsertElements).FullName, Ac.Mui.Localization.GetString("commandInsertElements"), dllPath, typeof(cInsertElements).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(CommandModifyElements).FullName, Ac.Mui.Localization.GetString("commandModifyElements"), dllPath, typeof(CommandModifyElements).FullName, null));
+            dropDownButton.Items.Add(new Command(typeof(CommandModifyConnectors).FullName, Ac.Mui.Localization.GetString("commandModifyConnectors"), dllPath, typeof(CommandModifyConnectors).FullName, null));
+            dropDownButton.Items.Add(new Command(typeof(CommandAddPipes2BottomConnectors).FullName, Ac.Mui.Localization.GetString("commandAddPipes2BottomConnectors"), dllPath, typeof(CommandAddPipes2BottomConnectors).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(CommandBalanceSystem).FullName, Ac.Mui.Localization.GetString("commandBalanceSystem"), dllPath, typeof(CommandBalanceSystem).FullName, null));
+            dropDownButton.Items.Add(new Command(typeof(CommandDeleteBalanceData).FullName, Ac.Mui.Localization.GetString("commandDeleteBalanceData"), dllPath, typeof(CommandDeleteBalanceData).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(CommandRefreshRadiators).FullName, Ac.Mui.Localization.GetString("commandRefreshRadiators"), dllPath, typeof(CommandRefreshRadiators).FullName, null));
+            dropDownButton.Items.Add(new Command(typeof(cUpdateRadiatorsAll).FullName, Ac.Mui.Localization.GetString("commandRefreshRadiators1"), dllPath, typeof(cUpdateRadiatorsAll).FullName, null));
+            dropDownButton.Items.Add(new Command(typeof(cUpdateRadiators).FullName, Ac.Mui.Localization.GetString("commandRefreshRadiators2"), dllPath, typeof(cUpdateRadiators).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(CommandShowSystemElements).FullName, Ac.Mui.Localization.GetString("commandShowSystemElements"), dllPath, typeof(CommandShowSystemElements).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(CommandProjectFamilyBrowser).FullName, Ac.Mui.Localization.GetString("commandProjectFamilyBrowser"), dllPath, typeof(CommandProjectFamilyBrowser).FullName, null));
+            dropDownButton.Items.Add(new Separator());
+            dropDownButton.Items.Add(new Command(typeof(EHelpWeb).FullName, Ac.Mui.Localization.GetString("commandHelp"), dllPath, typeof(EHelpWeb).FullName, Resources.icon_16x16_Help));
+            dropDownButton.Items.Add(new Command(typeof(About).FullName, Ac.Mui.Localization.GetString("commandAbout"), dllPath, typeof(About).FullName, Resources.icon_16x16_about1));
             // The update entry is added only when a newer build was reported.
             if (ifUpdateRequired)
             {
-                pushButton5.Items.Add(new Command(typeof(commandUpdate).FullName, JalmeNia.Revit.Extentions.AppVerCheckUtils.VersionCheck.GetUpdateFunctionName(CurrentPackage.Package.Components.Count, CurrentPackage.Package.DisplayName), dllPath, typeof(commandUpdate).FullName, Resources.RecommendedUpdate));
+                dropDownButton.Items.Add(new Command(typeof(commandUpdate).FullName, JalmeNia.Revit.Extentions.AppVerCheckUtils.VersionCheck.GetUpdateFunctionName(CurrentPackage.Package.Components.Count, CurrentPackage.Package.DisplayName), dllPath, typeof(commandUpdate).FullName, Resources.RecommendedUpdate));
             }
             // Help can only be attached after this call, because CreatedButton is filled by it.
             Ac.Revit.Menu.MenuCreator.Create(application, panel, ribbonTabName);
@@ -99,8 +99,8 @@ namespace JalmeNia.Revit.RHeating.Menu
             try
             {
                 Autodesk.Revit.UI.ContextualHelp help = new Autodesk.Revit.UI.ContextualHelp(Autodesk.Revit.UI.ContextualHelpType.ChmFile, JalmeNia.Revit.RHeating.Commands.EHelpWeb.GetHelpURL());
-                pushButton5.CreatedButton.SetContextualHelp(help);
-                foreach (RibbonItem btn in pushButton5.CreatedButton.GetItems())
+                dropDownButton.CreatedButton.SetContextualHelp(help);
+                foreach (RibbonItem btn in dropDownButton.CreatedButton.GetItems())
                 {
                     btn.SetContextualHelp(help);
                 }
