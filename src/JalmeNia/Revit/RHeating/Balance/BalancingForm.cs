@@ -457,7 +457,6 @@ namespace JalmeNia.Revit.RHeating.Balance
 
         void btDrawTable_Click(object sender, EventArgs e)
         {
-            FindForm();
             dataGridView.AllowUserToAddRows = false;
             Form f = new TableDataFormatForm(dataGridView, uiApp, null);
             f.ShowDialog();
